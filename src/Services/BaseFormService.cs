@@ -1,0 +1,58 @@
+using System;
+using System.Text.Json;
+using mivalix.RenmeNex.App.LocalEntities;
+using mivalix.RenmeNex.App.Models;
+
+namespace mivalix.RenmeNex.App.Services
+{
+    /// <summary>
+    /// Base class for form services, providing common functionality and error handling.
+    /// </summary>
+    public abstract class BaseFormService
+    {
+        protected LocalDatabaseService db;
+
+        protected BaseFormService(LocalDatabaseService db)
+        {
+            this.db = db;
+        }
+
+
+        /// <summary>
+        /// Gets a form by ID
+        /// </summary>
+        public async Task<Form> GetForm(int id)
+        {
+            return id == 0
+                ? null
+                : await db.GetForm<Form>(id);
+        }
+
+        /// <summary>
+        /// Saves a form and returns a success status
+        /// </summary>
+        public async Task<bool> SaveFormWrapper<TForm>(TForm form, string FormType)
+            where TForm : IHasIdProperty
+        {
+            var formToSave = new Form
+            {
+                Id = form.Id,
+                FormJson = JsonSerializer.Serialize(form),
+                FormType = FormType,
+                CreationDate = DateTime.Today,
+                UpdatedDate = DateTime.Now,
+                CompletionStatus = "Complete", // signify it's import from existing complete form
+                CompletionDate = DateTime.Today
+            };
+
+            if (form.Id != 0)
+            {
+                formToSave.Id = form.Id;
+            }
+
+            await db.AddOrEdit(formToSave);
+            form.Id = formToSave.Id;
+            return true;
+        }
+    }
+}
