@@ -10,12 +10,14 @@ internal static class AppConfig
 
     public static string Authority => $"https://login.microsoftonline.com/{TenantId}/";
 
-    public static readonly AppEnvironment ActiveEnvironment = AppEnvironment.Test;
+    public static readonly AppEnvironment ActiveEnvironment =
+        Enum.TryParse(Environment.GetEnvironmentVariable("RENMENEX_ENVIRONMENT"), true, out AppEnvironment e) && Enum.IsDefined(e) ? e : AppEnvironment.Test;
 
     public static string[] Scopes => [$"api://{ClientId}/Android"];
 
     public static string ApiBaseUrl => ActiveEnvironment switch
     {
+        AppEnvironment.Local => LocalApiUrl,
         AppEnvironment.Dev  => "https://devapi.example",
         AppEnvironment.Test => "https://testapi.example",
         AppEnvironment.Live => "https://api.example",
@@ -24,6 +26,7 @@ internal static class AppConfig
 
     public static string UpdatesPageUrl => ActiveEnvironment switch
     {
+        AppEnvironment.Local => LocalApiUrl,
         AppEnvironment.Dev  => "https://downloads.example/RenmeNex/Dev",
         AppEnvironment.Test => "https://downloads.example/RenmeNex/Test",
         AppEnvironment.Live => "https://downloads.example/RenmeNex/Live",

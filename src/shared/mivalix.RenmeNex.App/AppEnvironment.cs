@@ -1,0 +1,9 @@
+namespace mivalix.RenmeNex.App;
+
+public enum AppEnvironment
+{
+    Local,
+    Dev,
+    Test,
+    Live
+}
