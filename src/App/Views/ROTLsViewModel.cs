@@ -121,7 +121,7 @@ namespace mivalix.RenmeNex.App.Views
             List<ROTLListing> formListings = new List<ROTLListing>();
             try
             {
-                IEnumerable<Form>? forms = await LocalDatabase.GetFormsByType(nameof(mivalix.RenmeNex.App.LocalEntities.Form.FormType.rotl));
+                IEnumerable<Form>? forms = await LocalDatabase.GetFormsByType("rotl");
 
                 foreach (var form in forms)
                 {

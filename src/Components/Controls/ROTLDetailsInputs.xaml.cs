@@ -6,7 +6,7 @@ namespace mivalix.RenmeNex.App.Components.Controls
     {
 
         public static readonly BindableProperty ROTLProperty =
-            BindableProperty.Create(nameof(ROTL), typeof(ROTLFormDTO?), typeof(ROTLDetailsInputs), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(ROTL), typeof(ROTLFormDTO), typeof(ROTLDetailsInputs), null, BindingMode.OneWay);
         public ROTLFormDTO? ROTL
         {
             get => (ROTLFormDTO?)GetValue(ROTLProperty);

@@ -1,7 +1,6 @@
 using System.Text.Json;
 using System.Timers;
 using System.Windows.Input;
-using mivalix.RenmeNex.App.Assessments;
 using mivalix.RenmeNex.App.LocalEntities;
 using mivalix.RenmeNex.App.Models.Forms;
 using mivalix.RenmeNex.App.Services;
@@ -550,6 +549,7 @@ public partial class AssessmentFormViewModel : ObservableObject
         if (form.Id != FormId)
         {
             CurrentForm.Id = form.Id;
+            FormId = form.Id.Value;
             //redo form with updated id
             form = new Form
             {

@@ -1,13 +1,11 @@
 using mivalix.RenmeNex.App.LocalEntities;
 using mivalix.RenmeNex.App.Models;
 using mivalix.RenmeNex.App.Services;
-using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
 using System.Text.Json;
 using System.Windows.Input;
-using mivalix.RenmeNex.App.Extensions;
 using mivalix.RenmeNex.App.Models.Forms;
 
 namespace mivalix.RenmeNex.App.Views

@@ -1,6 +1,5 @@
 using mivalix.RenmeNex.App.LocalEntities;
 using mivalix.RenmeNex.App.Models.Forms;
-using mivalix.RenmeNex.App.Tools;
 
 namespace mivalix.RenmeNex.App.Components.Controls;
 

@@ -1,0 +1,6 @@
+namespace mivalix.RenmeNex.App.Models;
+
+public interface IHasIdProperty
+{
+    int? Id { get; set; }
+}
