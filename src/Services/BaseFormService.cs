@@ -52,6 +52,8 @@ namespace mivalix.RenmeNex.App.Services
 
             await db.AddOrEdit(formToSave);
             form.Id = formToSave.Id;
+            formToSave.FormJson = JsonSerializer.Serialize(form);
+            await db.AddOrEdit(formToSave);
             return true;
         }
     }

@@ -182,6 +182,7 @@ public partial class ReferralFormViewModel : ObservableObject
 
             SelectedReferrer = CurrentForm.Referrer;
             SelectedServiceUser = CurrentForm.ServiceUser;
+            SelectedReferralType = ReferralTypes.FirstOrDefault(t => t.ReferralTypeDesc == CurrentForm.ReferralType);
 
 			// Family demographics  
 

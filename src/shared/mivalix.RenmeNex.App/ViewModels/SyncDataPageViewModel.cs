@@ -25,6 +25,7 @@ public partial class SyncDataPageViewModel : ObservableObject
         {
             Status = "Updating...";
             await _api.FetchAllLookupsAsync(progress => Status = progress);
+            Views.LandingPageHelper.SaveUpdateTime();
         }
         catch (Exception ex)
         {
