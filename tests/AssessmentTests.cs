@@ -123,9 +123,9 @@ public class AssessmentTests
         app.Tap("Select Service User");   // saves the new form first, then opens the lookup with its id
         ChooseServiceUser(app, "CK5678");
         app.Until(() => app.Page == page && vm.CurrentForm?.ServiceUserSection.ServiceUser?.IdInitial == "CK5678", "the form again, with the service user");
-        app.Tap("Next of Kin"); Write(app, "Name", "Ann Kowalski");
+        app.Tap("Service User Details"); Write(app, "NI Number", "QQ000002C");
         var f = await SaveAsync(app);
-        Assert.Equal(("CK5678", "Ann Kowalski"), (f.ServiceUserSection.ServiceUser.IdInitial, f.NextOfKinSection.NextOfKinName));
+        Assert.Equal(("CK5678", "QQ000002C"), (f.ServiceUserSection.ServiceUser.IdInitial, f.ServiceUserSection.NINO));
         Assert.Equal(vm.FormId, (await app.FormsAsync("assessment")).Single().Id);
     }
 
@@ -140,8 +140,8 @@ public class AssessmentTests
     }
 
     internal static ServiceUser Su(int id, string idInitial) => new() { Id = id, IdInitial = idInitial };
-    internal static AssessmentFormDTO Assessment(ServiceUser su, string nextOfKin = null) =>
-        new() { ServiceUserSection = { ServiceUser = su }, NextOfKinSection = { NextOfKinName = nextOfKin } };
+    internal static AssessmentFormDTO Assessment(ServiceUser su, string nino = null) =>
+        new() { ServiceUserSection = { ServiceUser = su, NINO = nino } };
 
     // Stores a form as the app leaves it after its saves: the form JSON holds the form's id.
     internal static async Task<int> Seed(AppHost app, string type, IHasIdProperty dto, DateTime edited)

@@ -27,10 +27,7 @@ public class ServiceUserSection
 
 public class NextOfKinSection
 {
-    public string NextOfKinName { get; set; }
     public Relationship NextOfKinRelationship { get; set; }
-    public string NextOfKinPhoneNumber { get; set; }
-    public string NextOfKinAddress { get; set; }
 }
 
 public partial class PersonalInfoSection : ObservableObject
@@ -59,8 +56,6 @@ public partial class ReleaseDetailsSection : ObservableObject
 
 public class WorkExperienceDetails
 {
-    public string PreviousWorkExperience { get; set; }
-    public bool HasDrivingLicence { get; set; }
     public CommuteMethod CommuteMethod { get; set; }
     public BenefitTypes BenefitTypes { get; set; }
     public ObservableCollection<WorkDetail> WorkDetails { get; set; } = new();
