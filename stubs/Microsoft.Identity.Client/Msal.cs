@@ -4,10 +4,7 @@ using System.Text.Json;
 
 namespace Microsoft.Identity.Client;
 
-public interface IAccount
-{
-    string Username { get; }
-}
+public interface IAccount { }
 
 sealed class StandInAccount(string id, string username) : IAccount
 {
@@ -15,21 +12,16 @@ sealed class StandInAccount(string id, string username) : IAccount
     public string Username => username;
 }
 
-public class AuthenticationResult(string accessToken, IAccount account, DateTimeOffset expiresOn)
+public class AuthenticationResult(string accessToken)
 {
     public string AccessToken => accessToken;
-    public IAccount Account => account;
-    public DateTimeOffset ExpiresOn => expiresOn;
 }
 
-public class MsalException(string errorCode, string message) : Exception(message)
-{
-    public string ErrorCode => errorCode;
-}
+public class MsalException(string message) : Exception(message);
 
-public class MsalClientException(string errorCode, string message) : MsalException(errorCode, message);
+public class MsalClientException(string message) : MsalException(message);
 
-public class MsalUiRequiredException(string errorCode, string message) : MsalException(errorCode, message);
+public class MsalUiRequiredException(string message) : MsalException(message);
 
 public interface IPublicClientApplication
 {
@@ -51,9 +43,9 @@ public class PublicClientApplicationBuilder
 
 public sealed class PublicClientApplication : IPublicClientApplication
 {
-    public const string StandInUsername = "caseworker@renmenex.local";
+    const string StandInUsername = "caseworker@renmenex.local";
 
-    // Set only by tests: the next interactive sign-in is cancelled (MsalClientException "authentication_canceled"), then it resets.
+    // Set only by tests: the next interactive sign-in is cancelled (MsalClientException), then it resets.
     public static bool CancelNextInteractiveSignIn { get; set; }
 
     readonly List<StandInAccount> signedIn = new();
@@ -70,7 +62,7 @@ public sealed class PublicClientApplication : IPublicClientApplication
         {
             lock (signedIn)
                 if (account is not StandInAccount a || !signedIn.Contains(a))
-                    throw new MsalUiRequiredException("user_null", "No signed-in account: an interactive sign-in is needed.");
+                    throw new MsalUiRequiredException("No signed-in account: an interactive sign-in is needed.");
             return Issue(scopes, (StandInAccount)account);
         });
 
@@ -80,7 +72,7 @@ public sealed class PublicClientApplication : IPublicClientApplication
             if (CancelNextInteractiveSignIn)
             {
                 CancelNextInteractiveSignIn = false;
-                throw new MsalClientException("authentication_canceled", "User canceled authentication.");
+                throw new MsalClientException("User canceled authentication.");
             }
             StandInAccount a;
             lock (signedIn)
@@ -112,7 +104,7 @@ public sealed class PublicClientApplication : IPublicClientApplication
             ["exp"] = expires.ToUnixTimeSeconds(),
             ["preferred_username"] = account.Username,
         });
-        return new AuthenticationResult($"{header}.{payload}.", account, DateTimeOffset.FromUnixTimeSeconds(expires.ToUnixTimeSeconds()));
+        return new AuthenticationResult($"{header}.{payload}.");
     }
 }
 

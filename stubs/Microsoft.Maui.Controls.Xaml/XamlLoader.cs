@@ -16,8 +16,6 @@ public class XamlParseException : Exception
 
 public static class Extensions
 {
-    public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml) => LoadFromXaml(view, xaml, null);
-
     // path: the XAML file's path under the app's src/ (its embedded resource name), for ResourceDictionary Source.
     public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml, string path)
     {
@@ -127,11 +125,8 @@ sealed class XamlLoader
                 var child = Create(c);
                 if (obj is ResourceDictionary rd) AddResource(rd, Key(c), child, c);
                 else if (cp != null) AssignChild(obj, cp, child, Key(c), c);
-                else if (obj is Style s && child is Setter st) s.Setters.Add(st);
-                else if (obj is IList l) l.Add(child);
                 else throw Error(c, $"{obj.GetType().Name} takes no child element <{c.Name.LocalName}>");
             }
-            if (!el.HasElements && cp != null && !string.IsNullOrWhiteSpace(el.Value)) Apply(obj, el, cp, el.Value.Trim(), el);
         }
         finally { stack.RemoveAt(stack.Count - 1); }
     }
@@ -145,19 +140,9 @@ sealed class XamlLoader
         var (type, bp, p) = Member(obj, obj.GetType(), prop, pos);
         if (child == null || type.IsInstanceOfType(child)) { SetMember(obj, obj.GetType(), prop, child, pos); return; }
         var cur = bp != null && obj is BindableObject bo ? bo.GetValue(bp) : p?.GetValue(obj);
-        if (cur == null)
-        {
-            if (type.IsInterface || type.IsAbstract) throw Error(pos, $"{obj.GetType().Name}.{prop} is null and cannot take <{pos.Name.LocalName}>");
-            SetMember(obj, obj.GetType(), prop, cur = Activator.CreateInstance(type), pos);
-        }
         if (cur is ResourceDictionary rd) AddResource(rd, key, child, pos);
         else if (cur is IList l) l.Add(child);
-        else
-        {
-            var add = cur.GetType().GetMethods().FirstOrDefault(m => m.Name == "Add" && m.GetParameters() is [var a] && a.ParameterType.IsInstanceOfType(child))
-                ?? throw Error(pos, $"<{pos.Name.LocalName}> does not fit {obj.GetType().Name}.{prop}");
-            add.Invoke(cur, [child]);
-        }
+        else throw Error(pos, $"<{pos.Name.LocalName}> does not fit {obj.GetType().Name}.{prop}");
     }
 
     void AddResource(ResourceDictionary rd, string key, object value, XElement pos)
@@ -259,10 +244,7 @@ sealed class XamlLoader
     BindableProperty SetterProperty(string raw, XElement el, XObject pos)
     {
         var t = stack.OfType<Style>().LastOrDefault()?.TargetType;
-        var name = raw;
-        int d = raw.LastIndexOf('.');
-        if (d > 0) { t = ResolveTypeName(raw[..d], el); name = raw[(d + 1)..]; }
-        return (t == null ? null : FindBp(t, name)) ?? throw Error(pos, $"Setter: no bindable property '{name}' on {t?.Name ?? "(no Style TargetType)"}");
+        return (t == null ? null : FindBp(t, raw)) ?? throw Error(pos, $"Setter: no bindable property '{raw}' on {t?.Name ?? "(no Style TargetType)"}");
     }
 
     // ---- types ----
@@ -319,7 +301,7 @@ sealed class XamlLoader
     {
         Type t = null;
         if (uri == X)
-            t = name switch { "Double" => typeof(double), "String" => typeof(string), "Int32" => typeof(int), "Boolean" => typeof(bool), "Object" => typeof(object), _ => null };
+            t = name == "Double" ? typeof(double) : null;
         else if (uri.StartsWith("clr-namespace:"))
         {
             var parts = uri[14..].Split(';', StringSplitOptions.TrimEntries);
@@ -348,7 +330,7 @@ sealed class XamlLoader
     // ---- markup extensions ----
 
     object Value(string raw, XElement el, XObject pos) =>
-        raw.StartsWith("{}") ? raw[2..] : raw.TrimStart().StartsWith('{') ? Markup(raw.Trim(), el, pos) : raw;
+        raw.TrimStart().StartsWith('{') ? Markup(raw.Trim(), el, pos) : raw;
 
     object Markup(string s, XElement el, XObject pos)
     {
@@ -375,21 +357,12 @@ sealed class XamlLoader
             case "Null" when uri == X: return null;
             case "Type" when uri == X: return ResolveTypeName(Str("TypeName"), el);
             case "Reference": return Reference(Str("Name"), pos);
-            case "Static" when uri == X:
-                var member = Str("Member");
-                int d = member.LastIndexOf('.');
-                var st = ResolveTypeName(member[..d], el);
-                var mn = member[(d + 1)..];
-                return st.GetField(mn, BindingFlags.Public | BindingFlags.Static)?.GetValue(null)
-                    ?? st.GetProperty(mn, BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
             case "StaticResource": return Lookup(Str("Key"), pos);
-            case "AppThemeBinding": return Arg("Light") ?? Arg("Default");
+            case "AppThemeBinding": return Arg("Light");
             case "DataTemplate": return new DataTemplate(ResolveTypeName(Str("TypeName"), el));
             case "RelativeSource":
-                var at = Arg("AncestorType") is var a && a is string an ? ResolveTypeName(an, el) : (Type)a;
-                var mode = Arg("Mode", 0) is string m ? Enum.Parse<RelativeBindingSourceMode>(m, true)
-                    : at == null ? RelativeBindingSourceMode.Self
-                    : typeof(Element).IsAssignableFrom(at) ? RelativeBindingSourceMode.FindAncestor : RelativeBindingSourceMode.FindAncestorBindingContext;
+                var at = (Type)Arg("AncestorType");
+                var mode = typeof(Element).IsAssignableFrom(at) ? RelativeBindingSourceMode.FindAncestor : RelativeBindingSourceMode.FindAncestorBindingContext;
                 return new RelativeBindingSource(mode, at);
             case "Binding":
                 var b = new Binding(args.Count > 0 ? args[0] : ".");
@@ -476,9 +449,6 @@ sealed class XamlLoader
         ambient = stack.ToList();
         try
         {
-            var cls = (string)XDocument.Parse(text).Root.Attribute(XName.Get("Class", X));
-            if (cls != null)
-                return (ResourceDictionary)Activator.CreateInstance(asm.GetType(cls) ?? FindType(cls) ?? throw Error(pos, $"type {cls} of {name} not found"));
             var rd = new ResourceDictionary();
             new XamlLoader(rd, name).Load(text);
             return rd;
@@ -502,17 +472,14 @@ sealed class XamlLoader
         if (v == null || t.IsInstanceOfType(v)) return v;
         t = Nullable.GetUnderlyingType(t) ?? t;
         if (t.IsInstanceOfType(v)) return v;
-        if (v is not string s)
-            return v is IConvertible && typeof(IConvertible).IsAssignableFrom(t) && !t.IsEnum ? System.Convert.ChangeType(v, t, Inv)
-                : Implicit(v, t) ?? throw Error(pos, $"cannot use a {v.GetType().Name} as {t.Name}");
+        if (v is not string s) throw Error(pos, $"cannot use a {v.GetType().Name} as {t.Name}");
         s = s.Trim();
         try
         {
-            if (t.IsEnum) return Enum.Parse(t, s.Replace('|', ','), true);
-            if (t == typeof(Type)) return ResolveTypeName(s, pos as XElement ?? pos.Parent);
+            if (t.IsEnum) return Enum.Parse(t, s, true);
             if (t == typeof(Color)) return typeof(Colors).GetField(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase)?.GetValue(null) ?? Color.Parse(s);
             if (t == typeof(Thickness))
-                return Nums(s) switch { [var u] => new Thickness(u), [var h, var w] => new Thickness(h, w), [var l, var tp, var r, var b] => new Thickness(l, tp, r, b), _ => throw Bad() };
+                return Nums(s) switch { [var u] => new Thickness(u), [var l, var tp, var r, var b] => new Thickness(l, tp, r, b), _ => throw Bad() };
             if (t == typeof(CornerRadius))
                 return Nums(s) switch { [var u] => new CornerRadius(u), [var a, var b, var c, var d] => new CornerRadius(a, b, c, d), _ => throw Bad() };
             if (t == typeof(GridLength)) return Length(s);
@@ -528,13 +495,10 @@ sealed class XamlLoader
                 foreach (var p in s.Split(',')) cols.Add(new ColumnDefinition(Length(p)));
                 return cols;
             }
-            if (t == typeof(object)) return s;
             if (typeof(IConvertible).IsAssignableFrom(t)) return System.Convert.ChangeType(s, t, Inv);
             if (t.GetProperty(s, BindingFlags.Public | BindingFlags.Static) is { } sp) return sp.GetValue(null);
             if (t.GetField(s, BindingFlags.Public | BindingFlags.Static) is { } sf) return sf.GetValue(null);
             if (Implicit(s, t) is { } i) return i;
-            var f = t.GetMethod("FromFile", [typeof(string)]) ?? t.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, [typeof(string)]);
-            if (f != null && t.IsAssignableFrom(f.ReturnType)) return f.Invoke(null, [s]);
         }
         catch (Exception e) when (e is not XamlParseException) { throw Error(pos, $"cannot convert '{s}' to {t.Name}: {e.Message}", e); }
         throw Bad();

@@ -5,7 +5,7 @@ namespace Microsoft.Maui.Storage;
 
 public static class FileSystem
 {
-    public const string AppDataDirectoryVariable = "RENMENEX_APPDATA_DIR";
+    const string AppDataDirectoryVariable = "RENMENEX_APPDATA_DIR";
 
     public static string AppDataDirectory
     {

@@ -10,7 +10,7 @@ namespace Microsoft.Maui
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer, TransferLocalRef, TransferGlobalRef }
+    public enum JniHandleOwnership { }
 }
 
 namespace _Microsoft.Android.Resource.Designer

@@ -15,8 +15,6 @@ public abstract class BindableObject : INotifyPropertyChanged
     internal object InheritedContext;
 
     public event PropertyChangedEventHandler PropertyChanged;
-    public event PropertyChangingEventHandler PropertyChanging;
-    public event EventHandler BindingContextChanged;
 
     public object BindingContext
     {
@@ -41,9 +39,7 @@ public abstract class BindableObject : INotifyPropertyChanged
         return s.Value;
     }
 
-    public bool IsSet(BindableProperty property) => GetSlot(property, false)?.IsSet == true;
-
-    // A value set from code clears a OneWay/OneTime binding, as MAUI does; TwoWay bindings stay and write back.
+    // A value set from code clears a OneWay binding, as MAUI does; TwoWay bindings stay and write back.
     public void SetValue(BindableProperty property, object value) => SetValueCore(property, value, false, false, true);
 
     // Used by the controls for the values they keep in step themselves (keeps every binding).
@@ -63,36 +59,19 @@ public abstract class BindableObject : INotifyPropertyChanged
         if (p.CoerceValue != null) value = p.CoerceValue(this, value);
         var slot = GetSlot(p, true);
         if (fromStyle && slot.IsSet && !slot.FromStyle) return;
-        if (clearOneWay && slot.Binding != null && slot.Binding.Mode is BindingMode.OneWay or BindingMode.OneTime)
+        if (clearOneWay && slot.Binding != null && slot.Binding.Mode is BindingMode.OneWay)
         {
             slot.Binding.Detach(); slot.Binding = null;
         }
         var old = GetValue(p);
         bool changed = !Equals(old, value);
-        if (changed)
-        {
-            p.PropertyChanging?.Invoke(this, old, value);
-            OnPropertyChanging(p.PropertyName);
-        }
+        if (changed) p.PropertyChanging?.Invoke(this, old, value);
         slot.Value = value; slot.IsSet = true; slot.FromStyle = fromStyle;
         if (!changed) return;
         if (!fromBinding) slot.Binding?.PushToSource();
         OnPropertyChanged(p.PropertyName);
         p.PropertyChanged?.Invoke(this, old, value);
         if (p == BindingContextProperty) ContextChanged();
-    }
-
-    public void ClearValue(BindableProperty property)
-    {
-        var slot = GetSlot(property, false);
-        if (slot == null || !slot.IsSet) return;
-        var old = GetValue(property);
-        slot.IsSet = false; slot.FromStyle = false; slot.Value = null; slot.HasDefault = false;
-        var now = GetValue(property);
-        if (Equals(old, now)) return;
-        OnPropertyChanged(property.PropertyName);
-        property.PropertyChanged?.Invoke(this, old, now);
-        if (property == BindingContextProperty) ContextChanged();
     }
 
     public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -111,11 +90,7 @@ public abstract class BindableObject : INotifyPropertyChanged
         slot.Binding.Detach(); slot.Binding = null;
     }
 
-    public BindingBase GetBinding(BindableProperty property) => GetSlot(property, false)?.Binding?.Binding;
-
     // Re-reads every binding of this object (the BindingContext's own binding only when asked).
-    public void ApplyBindings() => ApplyBindings(true, false);
-
     internal void ApplyBindings(bool includeContext, bool relativeOnly)
     {
         foreach (var (p, s) in _slots.ToArray())
@@ -141,31 +116,23 @@ public abstract class BindableObject : INotifyPropertyChanged
         OnBindingContextChanged();
     }
 
-    protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);
+    protected virtual void OnBindingContextChanged() { }
 
     protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
-    protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-        => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
-
-    // Style support: setters apply where no local value is set; a new style replaces the old one's values.
-    internal void ApplyStyle(Style oldStyle, Style newStyle)
+    // Style support: setters apply where no local value is set.
+    internal void ApplyStyle(Style newStyle)
     {
-        if (oldStyle != null)
-            foreach (var (p, s) in _slots.ToArray())
-                if (s.IsSet && s.FromStyle) ClearValue(p);
         if (newStyle == null) return;
         foreach (var setter in newStyle.Setters)
         {
             var p = setter.Property;
-            if (p == null) continue;
             if (!p.DeclaringType.IsInstanceOfType(this))
             {
                 p = FindProperty(GetType(), p.PropertyName);
                 if (p == null) continue;
             }
-            if (setter.Value is Binding b) { if (!IsSet(p)) SetBinding(p, b); continue; }
             if (setter.Value == null || ValueConversion.TryConvert(setter.Value, p.ReturnType, out _))
                 SetValueCore(p, setter.Value, false, true, false);
         }

@@ -44,11 +44,5 @@ public sealed class BindableProperty
         BindingMode bindingMode)
         => new(propertyName, returnType, declaringType, defaultValue, bindingMode, null, null, null, null, null);
 
-    public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue,
-        BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-        BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-        CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-        => Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
-
     public override string ToString() => $"{DeclaringType?.Name}.{PropertyName}";
 }

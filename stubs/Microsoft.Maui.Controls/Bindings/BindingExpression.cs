@@ -45,9 +45,7 @@ internal sealed class BindingExpression
 
     internal static void ReportMiss(string member, Type type)
     {
-        var line = $"Binding: '{member}' property not found on '{type.FullName}'";
-        lock (BindingBase.Misses) BindingBase.Misses.Add(line);
-        Console.WriteLine(line);
+        Console.WriteLine($"Binding: '{member}' property not found on '{type.FullName}'");
     }
 
     public void Detach()
@@ -70,7 +68,7 @@ internal sealed class BindingExpression
                 if (mode != BindingMode.OneWayToSource) SetTarget(null, true);
                 return;
             }
-            if (mode != BindingMode.OneTime && value is INotifyPropertyChanged npc && !(i == _parts.Length - 1 && mode == BindingMode.OneWayToSource))
+            if (value is INotifyPropertyChanged npc && !(i == _parts.Length - 1 && mode == BindingMode.OneWayToSource))
             {
                 var part = _parts[i];
                 PropertyChangedEventHandler h = (_, e) =>
@@ -98,12 +96,8 @@ internal sealed class BindingExpression
     void SetTarget(object value, bool unresolved)
     {
         if (unresolved) value = _property.DefaultValue;
-        else
-        {
-            if (Binding.Converter != null)
-                value = Binding.Converter.Convert(value, _property.ReturnType, Binding.ConverterParameter, CultureInfo.CurrentUICulture);
-            if (Binding.StringFormat != null && value != null) value = string.Format(CultureInfo.CurrentCulture, Binding.StringFormat, value);
-        }
+        else if (Binding.Converter != null)
+            value = Binding.Converter.Convert(value, _property.ReturnType, null, CultureInfo.CurrentUICulture);
         if (!ValueConversion.TryConvert(value, _property.ReturnType, out var converted)) return;
         _applying = true;
         try { _target.SetValueFromBinding(_property, converted); }
@@ -116,7 +110,7 @@ internal sealed class BindingExpression
         if (_leafOwner == null || _leafProp == null || !_leafProp.CanWrite) return;
         var value = _target.GetValue(_property);
         if (Binding.Converter != null)
-            value = Binding.Converter.ConvertBack(value, _leafProp.PropertyType, Binding.ConverterParameter, CultureInfo.CurrentUICulture);
+            value = Binding.Converter.ConvertBack(value, _leafProp.PropertyType, null, CultureInfo.CurrentUICulture);
         if (!ValueConversion.TryConvert(value, _leafProp.PropertyType, out var converted)) return;
         _pushing = true;
         try { _leafProp.SetValue(_leafOwner, converted); }
@@ -136,8 +130,7 @@ internal sealed class BindingExpression
                 if (p == null) { ReportMiss(part, value.GetType()); return false; }
                 value = p.GetValue(value);
             }
-        if (binding.Converter != null) value = binding.Converter.Convert(value, typeof(string), binding.ConverterParameter, CultureInfo.CurrentUICulture);
-        if (binding.StringFormat != null && value != null) value = string.Format(CultureInfo.CurrentCulture, binding.StringFormat, value);
+        if (binding.Converter != null) value = binding.Converter.Convert(value, typeof(string), null, CultureInfo.CurrentUICulture);
         return true;
     }
 }
@@ -155,14 +148,7 @@ internal static class ValueConversion
         try
         {
             if (type == typeof(string)) { result = Convert.ToString(value, CultureInfo.CurrentCulture); return true; }
-            if (value is string s)
-            {
-                if (string.IsNullOrWhiteSpace(s) && under != null) { result = null; return true; }
-                if (t.IsEnum) { result = Enum.Parse(t, s.Trim(), true); return true; }
-            }
-            if (t.IsEnum) { result = Enum.ToObject(t, value); return true; }
-            var op = FindImplicit(t, value.GetType());
-            if (op != null) { result = op.Invoke(null, new[] { value }); return true; }
+            if (value is string s && string.IsNullOrWhiteSpace(s) && under != null) { result = null; return true; }
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(t))
             {
                 result = Convert.ChangeType(value, t, CultureInfo.CurrentCulture);
@@ -173,8 +159,4 @@ internal static class ValueConversion
         result = null;
         return false;
     }
-
-    static MethodInfo FindImplicit(Type to, Type from) =>
-        to.GetMethods(BindingFlags.Public | BindingFlags.Static).Concat(from.GetMethods(BindingFlags.Public | BindingFlags.Static))
-          .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == to && m.GetParameters()[0].ParameterType.IsAssignableFrom(from));
 }

@@ -9,9 +9,7 @@ namespace Microsoft.Maui.Controls
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentView),
             propertyChanged: Reparent);
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(ContentView), default(Thickness));
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
-        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         internal override IEnumerable<Element> LogicalChildren => Content == null ? base.LogicalChildren : base.LogicalChildren.Append(Content);
 
         internal static void Reparent(BindableObject owner, object oldValue, object newValue)
@@ -31,9 +29,8 @@ namespace Microsoft.Maui.Controls
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         internal override IEnumerable<Element> LogicalChildren => Content == null ? base.LogicalChildren : base.LogicalChildren.Append(Content);
 
-        // Nothing scrolls here: records the element last scrolled to.
-        public Element ScrolledTo { get; private set; }
-        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) { ScrolledTo = element; return Task.CompletedTask; }
+        // Nothing scrolls here.
+        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => Task.CompletedTask;
     }
 
     [ContentProperty(nameof(Content))]

@@ -52,34 +52,28 @@ public class ImageButton : View
 {
     public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(ImageButton));
     public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(ImageButton));
-    public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(ImageButton));
     public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
     public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-    public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-    public event EventHandler Clicked;
 
     public void SendClicked()
     {
-        Clicked?.Invoke(this, EventArgs.Empty);
-        if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
+        if (Command?.CanExecute(null) == true) Command.Execute(null);
     }
 }
 
 public abstract class InputView : View
 {
     public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay,
-        propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+        propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)n)));
     public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView));
     public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(InputView));
     public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(InputView));
     public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default);
-    public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(InputView), false);
     public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
     public Color PlaceholderColor { get => (Color)GetValue(PlaceholderColorProperty); set => SetValue(PlaceholderColorProperty, value); }
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     public Keyboard Keyboard { get => (Keyboard)GetValue(KeyboardProperty); set => SetValue(KeyboardProperty, value); }
-    public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
     public event EventHandler<TextChangedEventArgs> TextChanged;
 }
 
@@ -106,12 +100,10 @@ public class CheckBox : View
 public class DatePicker : View
 {
     public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(DatePicker), null, BindingMode.TwoWay,
-        propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
         defaultValueCreator: _ => DateTime.Today);
     public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(DatePicker));
     public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-    public event EventHandler<DateChangedEventArgs> DateSelected;
 }
 
 public class ProgressBar : View
@@ -129,17 +121,10 @@ public class ActivityIndicator : View
 
 public sealed class Keyboard
 {
-    readonly string _name;
-    Keyboard(string name) => _name = name;
-    public static Keyboard Default { get; } = new(nameof(Default));
-    public static Keyboard Plain { get; } = new(nameof(Plain));
-    public static Keyboard Chat { get; } = new(nameof(Chat));
-    public static Keyboard Email { get; } = new(nameof(Email));
-    public static Keyboard Numeric { get; } = new(nameof(Numeric));
-    public static Keyboard Telephone { get; } = new(nameof(Telephone));
-    public static Keyboard Text { get; } = new(nameof(Text));
-    public static Keyboard Url { get; } = new(nameof(Url));
-    public override string ToString() => _name;
+    Keyboard() { }
+    public static Keyboard Default { get; } = new();
+    public static Keyboard Email { get; } = new();
+    public static Keyboard Telephone { get; } = new();
 }
 
 public abstract class ImageSource : Element
@@ -164,16 +149,8 @@ public abstract class GestureRecognizer : Element { }
 
 public sealed class TapGestureRecognizer : GestureRecognizer
 {
-    public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer));
-    public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer));
-    public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-    public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
     public event EventHandler<TappedEventArgs> Tapped;
 
-    // What a tap on the view does (hosts and tests call it): raises Tapped and runs Command.
-    public void SendTapped(View sender)
-    {
-        Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));
-        if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
-    }
+    // What a tap on the view does (hosts and tests call it): raises Tapped.
+    public void SendTapped(View sender) => Tapped?.Invoke(sender, new TappedEventArgs());
 }

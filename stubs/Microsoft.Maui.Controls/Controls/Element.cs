@@ -38,7 +38,6 @@ namespace Microsoft.Maui.Controls
                 _parent = value;
                 if (value != null) SetInheritedBindingContext(value.BindingContext);
                 ReapplyRelativeBindings(this);
-                OnParentSet();
             }
         }
 
@@ -47,8 +46,6 @@ namespace Microsoft.Maui.Controls
             e.ApplyBindings(true, true);
             foreach (var c in e.LogicalChildren) ReapplyRelativeBindings(c);
         }
-
-        protected virtual void OnParentSet() { }
 
         // Children that inherit the BindingContext (views, cells, gesture recognizers, shell items).
         internal virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();
@@ -85,8 +82,5 @@ namespace Microsoft.Maui.Controls
         readonly Element _owner;
         public ElementCollection(Element owner) => _owner = owner;
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); item.Parent = _owner; }
-        protected override void SetItem(int index, T item) { this[index].Parent = null; base.SetItem(index, item); item.Parent = _owner; }
-        protected override void RemoveItem(int index) { var old = this[index]; base.RemoveItem(index); old.Parent = null; }
-        protected override void ClearItems() { var old = this.ToList(); base.ClearItems(); foreach (var o in old) o.Parent = null; }
     }
 }

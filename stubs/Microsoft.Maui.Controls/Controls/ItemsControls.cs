@@ -7,7 +7,6 @@ namespace Microsoft.Maui.Controls;
 
 public class Picker : View
 {
-    public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Picker));
     public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Picker));
     public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IList), typeof(Picker),
         propertyChanged: (b, o, n) => ((Picker)b).OnItemsSourceChanged(o as IList, n as IList));
@@ -20,7 +19,6 @@ public class Picker : View
     BindingBase _display;
     bool _syncing;
 
-    public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     public IList ItemsSource { get => (IList)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
     public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
@@ -29,7 +27,6 @@ public class Picker : View
 
     // The texts the picker shows: each item through ItemDisplayBinding (else its ToString()).
     public IList<string> Items => _items;
-    public event EventHandler SelectedIndexChanged;
 
     string Display(object item) =>
         _display is Binding b && BindingExpression.TryEvaluate(b, item, out var v) ? v?.ToString() : item?.ToString();
@@ -60,7 +57,6 @@ public class Picker : View
         _syncing = true;
         try { SetValueFromControl(SelectedIndexProperty, index); }
         finally { _syncing = false; }
-        SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
     }
 
     void OnSelectedIndexChanged()
@@ -71,7 +67,6 @@ public class Picker : View
         _syncing = true;
         try { SetValueFromControl(SelectedItemProperty, list != null && i >= 0 && i < list.Count ? list[i] : null); }
         finally { _syncing = false; }
-        SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
     }
 }
 
@@ -98,7 +93,6 @@ public class ListView : View
     public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.OneWayToSource,
         propertyChanged: (b, o, n) => ((ListView)b).OnSelectedItemChanged(n));
     public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
-    public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
 
     List<Cell> _cells = new();
 
@@ -106,7 +100,6 @@ public class ListView : View
     public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
     public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
     public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
-    public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
 
     // One cell per item, BindingContext = the item, Parent = this list; rebuilt (a new list) when the collection changes.
     public IReadOnlyList<Cell> TemplatedItems => _cells;
@@ -139,9 +132,5 @@ public class ListView : View
         foreach (var c in old) c.Parent = null;
     }
 
-    void OnSelectedItemChanged(object item)
-    {
-        int index = item == null ? -1 : ItemsSource?.Cast<object>().ToList().IndexOf(item) ?? -1;
-        ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(item, index));
-    }
+    void OnSelectedItemChanged(object item) => ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(item));
 }

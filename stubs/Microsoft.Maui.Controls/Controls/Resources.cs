@@ -1,11 +1,10 @@
 // Stand-in for .NET MAUI's ResourceDictionary, Style, Setter, DataTemplate and the XAML-facing attributes.
-using System.Collections;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Hosting;
 
 namespace Microsoft.Maui.Controls
 {
-    public class ResourceDictionary : IDictionary<string, object>
+    public class ResourceDictionary
     {
         readonly Dictionary<string, object> _items = new();
         readonly List<ResourceDictionary> _merged = new();
@@ -21,26 +20,7 @@ namespace Microsoft.Maui.Controls
             return false;
         }
 
-        public object this[string key]
-        {
-            get => TryGetValue(key, out var v) ? v : throw new KeyNotFoundException($"The resource '{key}' is not present in the dictionary.");
-            set => _items[key] = value;
-        }
-
         public void Add(string key, object value) => _items.Add(key, value);
-        public bool ContainsKey(string key) => TryGetValue(key, out _);
-        public bool Remove(string key) => _items.Remove(key);
-        public ICollection<string> Keys => _items.Keys;
-        public ICollection<object> Values => _items.Values;
-        public int Count => _items.Count;
-        public bool IsReadOnly => false;
-        public void Clear() => _items.Clear();
-        void ICollection<KeyValuePair<string, object>>.Add(KeyValuePair<string, object> item) => Add(item.Key, item.Value);
-        bool ICollection<KeyValuePair<string, object>>.Contains(KeyValuePair<string, object> item) => ((ICollection<KeyValuePair<string, object>>)_items).Contains(item);
-        void ICollection<KeyValuePair<string, object>>.CopyTo(KeyValuePair<string, object>[] array, int index) => ((ICollection<KeyValuePair<string, object>>)_items).CopyTo(array, index);
-        bool ICollection<KeyValuePair<string, object>>.Remove(KeyValuePair<string, object> item) => ((ICollection<KeyValuePair<string, object>>)_items).Remove(item);
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     [ContentProperty(nameof(Setters))]
@@ -61,10 +41,9 @@ namespace Microsoft.Maui.Controls
     public class DataTemplate
     {
         public DataTemplate(Func<object> loadTemplate) => LoadTemplate = loadTemplate;
-        public DataTemplate(Type type) { Type = type; LoadTemplate = () => CreateFromServices(type); }
+        public DataTemplate(Type type) => LoadTemplate = () => CreateFromServices(type);
 
         public Func<object> LoadTemplate { get; }
-        public Type Type { get; }
 
         public object CreateContent() => LoadTemplate?.Invoke();
 
@@ -82,25 +61,20 @@ namespace Microsoft.Maui.Controls
         public string Name { get; }
     }
 
-    // When AssemblyName is set, the CLR namespace's types live in that assembly (Microsoft.Maui.Graphics).
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class XmlnsDefinitionAttribute : Attribute
     {
-        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace) { XmlNamespace = xmlNamespace; ClrNamespace = clrNamespace; }
-        public string XmlNamespace { get; }
-        public string ClrNamespace { get; }
-        public string AssemblyName { get; set; }
+        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace) { }
     }
 }
 
 namespace Microsoft.Maui.Controls.Xaml
 {
-    [Flags] public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    [Flags] public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class)]
     public sealed class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { }
     }
 }

@@ -14,7 +14,7 @@ public class VisualElement : Element
     public static readonly BindableProperty MaximumHeightRequestProperty = BindableProperty.Create(nameof(MaximumHeightRequest), typeof(double), typeof(VisualElement), double.PositiveInfinity);
     public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement));
     public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(VisualElement),
-        propertyChanged: (b, o, n) => b.ApplyStyle((Style)o, (Style)n));
+        propertyChanged: (b, o, n) => b.ApplyStyle((Style)n));
     public static readonly BindableProperty IsFocusedProperty = BindableProperty.Create(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
 
     ResourceDictionary _resources;
@@ -40,7 +40,7 @@ public class VisualElement : Element
         if (IsFocused) return true;
         if (!IsEnabled || !IsVisible) return false;
         SetValueFromControl(IsFocusedProperty, true);
-        Focused?.Invoke(this, new FocusEventArgs(this, true));
+        Focused?.Invoke(this, new FocusEventArgs());
         return true;
     }
 
@@ -48,7 +48,7 @@ public class VisualElement : Element
     {
         if (!IsFocused) return;
         SetValueFromControl(IsFocusedProperty, false);
-        Unfocused?.Invoke(this, new FocusEventArgs(this, false));
+        Unfocused?.Invoke(this, new FocusEventArgs());
     }
 }
 

@@ -10,7 +10,7 @@ namespace Microsoft.Maui.Hosting
         MauiApp(IServiceProvider services) => Services = services;
         public IServiceProvider Services { get; }
         internal static MauiApp Current { get; private set; }
-        public static MauiAppBuilder CreateBuilder(bool useDefaults = true) => new();
+        public static MauiAppBuilder CreateBuilder() => new();
         internal static MauiApp Create(IServiceProvider services) => Current = new MauiApp(services);
     }
 
@@ -27,11 +27,10 @@ namespace Microsoft.Maui.Hosting
         IFontCollection AddFont(string filename, string alias = null);
     }
 
-    // Fonts are only recorded: nothing is drawn.
+    // Fonts are ignored: nothing is drawn.
     internal sealed class FontCollection : IFontCollection
     {
-        public List<(string File, string Alias)> Fonts { get; } = new();
-        public IFontCollection AddFont(string filename, string alias = null) { Fonts.Add((filename, alias)); return this; }
+        public IFontCollection AddFont(string filename, string alias = null) => this;
     }
 
     public static class FontsMauiAppBuilderExtensions

@@ -9,9 +9,6 @@ public abstract class Layout : View
     protected Layout() => _children = new ElementCollection<View>(this);
     public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
     public IList<View> Children => _children;
-    public void Add(View child) => _children.Add(child);
-    public bool Remove(View child) => _children.Remove(child);
-    public void Clear() => _children.Clear();
     internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(_children);
 }
 
@@ -48,41 +45,28 @@ public sealed class ColumnDefinition : BindableObject
 
 public sealed class RowDefinitionCollection : List<RowDefinition>
 {
-    public RowDefinitionCollection() { }
-    public RowDefinitionCollection(params RowDefinition[] definitions) : base(definitions) { }
 }
 
 public sealed class ColumnDefinitionCollection : List<ColumnDefinition>
 {
-    public ColumnDefinitionCollection() { }
-    public ColumnDefinitionCollection(params ColumnDefinition[] definitions) : base(definitions) { }
 }
 
 public class Grid : Layout
 {
-    public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0);
-    public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0);
-    public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1);
-    public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1);
+    public static readonly BindableProperty RowProperty = BindableProperty.Create("Row", typeof(int), typeof(Grid), 0);
+    public static readonly BindableProperty ColumnProperty = BindableProperty.Create("Column", typeof(int), typeof(Grid), 0);
+    public static readonly BindableProperty RowSpanProperty = BindableProperty.Create("RowSpan", typeof(int), typeof(Grid), 1);
+    public static readonly BindableProperty ColumnSpanProperty = BindableProperty.Create("ColumnSpan", typeof(int), typeof(Grid), 1);
     public static readonly BindableProperty RowDefinitionsProperty = BindableProperty.Create(nameof(RowDefinitions), typeof(RowDefinitionCollection), typeof(Grid),
         defaultValueCreator: _ => new RowDefinitionCollection());
     public static readonly BindableProperty ColumnDefinitionsProperty = BindableProperty.Create(nameof(ColumnDefinitions), typeof(ColumnDefinitionCollection), typeof(Grid),
         defaultValueCreator: _ => new ColumnDefinitionCollection());
-    public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create(nameof(RowSpacing), typeof(double), typeof(Grid), 0d);
     public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create(nameof(ColumnSpacing), typeof(double), typeof(Grid), 0d);
 
     public RowDefinitionCollection RowDefinitions { get => (RowDefinitionCollection)GetValue(RowDefinitionsProperty); set => SetValue(RowDefinitionsProperty, value); }
     public ColumnDefinitionCollection ColumnDefinitions { get => (ColumnDefinitionCollection)GetValue(ColumnDefinitionsProperty); set => SetValue(ColumnDefinitionsProperty, value); }
-    public double RowSpacing { get => (double)GetValue(RowSpacingProperty); set => SetValue(RowSpacingProperty, value); }
     public double ColumnSpacing { get => (double)GetValue(ColumnSpacingProperty); set => SetValue(ColumnSpacingProperty, value); }
 
-    public static int GetRow(BindableObject bindable) => (int)bindable.GetValue(RowProperty);
-    public static void SetRow(BindableObject bindable, int value) => bindable.SetValue(RowProperty, value);
-    public static int GetColumn(BindableObject bindable) => (int)bindable.GetValue(ColumnProperty);
-    public static void SetColumn(BindableObject bindable, int value) => bindable.SetValue(ColumnProperty, value);
-    public static int GetRowSpan(BindableObject bindable) => (int)bindable.GetValue(RowSpanProperty);
-    public static void SetRowSpan(BindableObject bindable, int value) => bindable.SetValue(RowSpanProperty, value);
-    public static int GetColumnSpan(BindableObject bindable) => (int)bindable.GetValue(ColumnSpanProperty);
     public static void SetColumnSpan(BindableObject bindable, int value) => bindable.SetValue(ColumnSpanProperty, value);
 
     // Instance form, as the app calls it (ButtonGrid.SetColumnSpan(ClearButton, 2)).

@@ -11,12 +11,10 @@ public class Page : VisualElement
     public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
 
     protected virtual void OnAppearing() { }
-    protected virtual void OnDisappearing() { }
     protected virtual void OnNavigatedTo(NavigatedToEventArgs args) { }
     protected virtual void OnApplyTemplate() { }
 
     public void SendAppearing() => OnAppearing();
-    public void SendDisappearing() => OnDisappearing();
     public void SendNavigatedTo(NavigatedToEventArgs args) => OnNavigatedTo(args);
 
     // Every alert is recorded here and printed; the answer comes from AlertHandler (null: accept).
@@ -64,7 +62,7 @@ public class Application : Element
             if (value == null) return;
             value.Parent = this;
             if (value is Shell shell) shell.Start();
-            else { value.SendAppearing(); value.SendNavigatedTo(new NavigatedToEventArgs(null)); }
+            else { value.SendAppearing(); value.SendNavigatedTo(new NavigatedToEventArgs()); }
         }
     }
 

@@ -25,20 +25,17 @@ public class BaseShellItem : Element
     public string Route { get; set; }
 }
 
-// A page of the shell: made once, from Content or from ContentTemplate's type through the app's services.
-[ContentProperty(nameof(Content))]
+// A page of the shell: made once, from ContentTemplate's type through the app's services.
 public class ShellContent : BaseShellItem
 {
     Page _page;
-    public object Content { get; set; }
     public DataTemplate ContentTemplate { get; set; }
     public Page Page => _page;
 
     internal Page GetOrCreatePage()
     {
         if (_page != null) return _page;
-        _page = Content as Page
-            ?? (ContentTemplate?.Type != null ? DataTemplate.CreateFromServices(ContentTemplate.Type) : ContentTemplate?.CreateContent()) as Page
+        _page = ContentTemplate?.CreateContent() as Page
             ?? throw new InvalidOperationException($"ShellContent '{Route ?? Title}' has no page");
         _page.Parent = this;
         return _page;
@@ -47,7 +44,7 @@ public class ShellContent : BaseShellItem
     internal override IEnumerable<Element> LogicalChildren => _page == null ? base.LogicalChildren : base.LogicalChildren.Append(_page);
 }
 
-// Groups of shell items (TabBar, Tab); they may hold ShellContent directly.
+// Groups of shell items (TabBar); they may hold ShellContent directly.
 [ContentProperty(nameof(Items))]
 public class ShellGroupItem : BaseShellItem
 {
@@ -59,8 +56,6 @@ public class ShellGroupItem : BaseShellItem
 
 public class ShellItem : ShellGroupItem { }
 public class TabBar : ShellItem { }
-public class ShellSection : ShellGroupItem { }
-public class Tab : ShellSection { }
 
 [ContentProperty(nameof(Items))]
 public class Shell : Page
@@ -77,11 +72,7 @@ public class Shell : Page
     // Every ShellContent (one per tab) in order.
     public IReadOnlyList<ShellContent> Tabs => _items.SelectMany(Flatten).ToList();
     public ShellContent CurrentContent { get; private set; }
-    public BaseShellItem CurrentItem => _items.FirstOrDefault(i => Flatten(i).Contains(CurrentContent));
     public Page CurrentPage { get { lock (_stack) return _stack.Count > 0 ? _stack[^1] : CurrentContent?.Page; } }
-
-    // The pushed pages above the current tab's page.
-    public IReadOnlyList<Page> NavigationStack { get { lock (_stack) return _stack.ToList(); } }
 
     static IEnumerable<ShellContent> Flatten(BaseShellItem item) =>
         item is ShellContent c ? new[] { c } : item is ShellGroupItem g ? g.Items.SelectMany(Flatten) : Enumerable.Empty<ShellContent>();
@@ -94,7 +85,7 @@ public class Shell : Page
         CurrentContent = Tabs[0];
         var page = CurrentContent.GetOrCreatePage();
         page.SendAppearing();
-        page.SendNavigatedTo(new NavigatedToEventArgs(null));
+        page.SendNavigatedTo(new NavigatedToEventArgs());
     }
 
     public Task GoToAsync(string state) => GoToAsync(state, null);
@@ -118,9 +109,8 @@ public class Shell : Page
         if (target == null) return;
         if (parameters != null) ApplyQueryAttributes(target, parameters);
         if (ReferenceEquals(previous, target)) return;
-        previous?.SendDisappearing();
         target.SendAppearing();
-        target.SendNavigatedTo(new NavigatedToEventArgs(previous));
+        target.SendNavigatedTo(new NavigatedToEventArgs());
     }
 
     void Move(string state)

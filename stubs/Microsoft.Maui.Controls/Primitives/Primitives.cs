@@ -17,10 +17,7 @@ namespace Microsoft.Maui
         public double Right { get; set; }
         public double Bottom { get; set; }
         public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
-        public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
         public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public static implicit operator Thickness(double uniformSize) => new(uniformSize);
-        public override string ToString() => $"{Left},{Top},{Right},{Bottom}";
     }
 
     public struct CornerRadius
@@ -32,7 +29,6 @@ namespace Microsoft.Maui
         public CornerRadius(double uniformRadius) : this(uniformRadius, uniformRadius, uniformRadius, uniformRadius) { }
         public CornerRadius(double topLeft, double topRight, double bottomLeft, double bottomRight)
         { TopLeft = topLeft; TopRight = topRight; BottomLeft = bottomLeft; BottomRight = bottomRight; }
-        public static implicit operator CornerRadius(double uniformRadius) => new(uniformRadius);
     }
 }
 
@@ -47,10 +43,7 @@ namespace Microsoft.Maui.Controls
         public static readonly LayoutOptions Center = new(LayoutAlignment.Center, false);
         public static readonly LayoutOptions End = new(LayoutAlignment.End, false);
         public static readonly LayoutOptions Fill = new(LayoutAlignment.Fill, false);
-        public static readonly LayoutOptions StartAndExpand = new(LayoutAlignment.Start, true);
-        public static readonly LayoutOptions CenterAndExpand = new(LayoutAlignment.Center, true);
         public static readonly LayoutOptions EndAndExpand = new(LayoutAlignment.End, true);
-        public static readonly LayoutOptions FillAndExpand = new(LayoutAlignment.Fill, true);
     }
 
     public enum GridUnitType { Absolute, Star, Auto }
@@ -63,11 +56,10 @@ namespace Microsoft.Maui.Controls
         public GridUnitType GridUnitType { get; }
         public static readonly GridLength Auto = new(1, GridUnitType.Auto);
         public static readonly GridLength Star = new(1, GridUnitType.Star);
-        public static implicit operator GridLength(double absoluteValue) => new(absoluteValue);
     }
 
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-    public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
+    [Flags] public enum FontAttributes { None = 0, Bold = 1 }
+    public enum StackOrientation { Vertical }
+    public enum ScrollToPosition { End }
     public enum EditorAutoSizeOption { Disabled, TextChanges }
 }
