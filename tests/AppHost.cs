@@ -123,6 +123,6 @@ public sealed class AppHost
     }
 
     public async Task<List<Form>> FormsAsync(string type) => await Db.GetFormsByType(type);
-    // Added by the System/SignIn tests' writer (version check): the server stand-in's settings, e.g. RenmeNex:CurrentAppVersion.
+    /// <summary>The server stand-in's settings, e.g. RenmeNex:CurrentAppVersion for the version check.</summary>
     public static Microsoft.Extensions.Configuration.IConfiguration ServerConfig => server.Configuration;
 }
