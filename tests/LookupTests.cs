@@ -34,7 +34,7 @@ public class LookupTests
     }
 
     [Fact]
-    public async Task ReferrerLookup_ListsOnlyTheChosenOrganisationsReferrers_EditsOne_RefusesBadDetails()
+    public async Task ReferrerLookup_ListsOnlyTheChosenOrganisationsReferrers_EditsOne_RefusesABadEmail()
     {
         var app = await AppHost.StartAsync();
         await app.UpdateLookupsAsync();
@@ -48,10 +48,8 @@ public class LookupTests
 
         app.Type("Email", "not an address");
         app.Tap("Save Referrer");
+        Assert.True(app.Alerted("Invalid Email"));
         app.Type("Email", "mark@probation.example");
-        app.Type("Name", "");
-        app.Tap("Save Referrer");
-        Assert.Equal(["Enter a valid email address.", "Enter the referrer's name."], app.Alerts.Where(a => a.Title == "Missing Details").Select(a => a.Message));
         app.Type("Name", "Mark O'Neil");
         app.Tap("Save Referrer");
         app.Until(() => app.Button("Select This Referrer") != null && vm.FilteredReferrers.Count == 2, "the edited referrer");
@@ -74,7 +72,7 @@ public class LookupTests
         app.Check("Has Disability", true);
         app.Type("Disability Details", "Hearing loss");
         app.Tap("Save Service User");
-        app.Until(() => app.Alerted("Saved") && app.Button("Select Service User") != null, "the saved service user");
+        app.Until(() => app.Button("Select Service User") != null, "the saved service user");
         app.Tap("Select Service User");
 
         app.Until(() => app.Page is ReferralForm && form.CurrentForm.ServiceUser?.FirstName == "Ravi", "the new service user");
@@ -84,7 +82,7 @@ public class LookupTests
     }
 
     [Fact]
-    public async Task ServiceUserLookup_CancelChangesNothing_MissingNamesAreRefused_SaveAndSelectUpdatesTheChosenOne()
+    public async Task ServiceUserLookup_CancelChangesNothing_SaveAndSelectUpdatesTheChosenOne()
     {
         var app = await AppHost.StartAsync();
         await app.UpdateLookupsAsync();
@@ -96,9 +94,6 @@ public class LookupTests
         Assert.Null(form.CurrentForm.ServiceUser);
 
         OpenServiceUsers(app, "New Service User");
-        app.Type("First Name", "Ravi");
-        app.Tap("Save and Select Service User");
-        Assert.True(app.Alerted("Missing Details"));
         ChooseServiceUser(app, "sk34", "SK3456");
         app.Type("Email", "sana@new.example");
         app.Tap("Save and Select Service User");

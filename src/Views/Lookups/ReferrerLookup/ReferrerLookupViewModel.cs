@@ -52,7 +52,8 @@ public partial class ReferrerLookupViewModel : ObservableObject
         ReferrerSelect_ButtonClicked = new Command(async () => await SelectAsync());
         ReferrerSaveAndSelect_ButtonClicked = new Command(async () =>
         {
-            if (await SaveOrgAsync() && (string.IsNullOrWhiteSpace(Referrer.Name) && Referrer.Id == null || await SaveReferrerAsync()))
+            await SaveOrgAsync();
+            if (string.IsNullOrWhiteSpace(Referrer.Name) && Referrer.Id == null || await SaveReferrerAsync())
                 await SelectAsync();
         });
         OrgSave_ButtonClicked = new Command(async () => await SaveOrgAsync());
@@ -148,28 +149,19 @@ public partial class ReferrerLookupViewModel : ObservableObject
         IsSelectVisible = ReferrerOrg?.Id != null && Referrer?.Id != null;
     }
 
-    private async Task<bool> SaveOrgAsync()
+    private async Task SaveOrgAsync()
     {
-        if (string.IsNullOrWhiteSpace(ReferrerOrg.Name))
-        {
-            await Shell.Current.DisplayAlert("Missing Details", "Enter the referrer organisation's name.", "OK");
-            return false;
-        }
         await referrerService.SaveOrganisationAsync(ReferrerOrg);
         if (!orgs.Contains(ReferrerOrg))
             orgs.Add(ReferrerOrg);
         ShowOrgReferrers();
-        return true;
     }
 
     private async Task<bool> SaveReferrerAsync()
     {
-        string problem = ReferrerOrg.Id == null ? "Save the referrer organisation first."
-            : string.IsNullOrWhiteSpace(Referrer.Name) ? "Enter the referrer's name."
-            : !emailValid ? "Enter a valid email address." : null;
-        if (problem != null)
+        if (!emailValid)
         {
-            await Shell.Current.DisplayAlert("Missing Details", problem, "OK");
+            await Shell.Current.DisplayAlert("Invalid Email", "Enter a valid email address.", "OK");
             return false;
         }
         await referrerService.SaveReferrerAsync(Referrer, ReferrerOrg);

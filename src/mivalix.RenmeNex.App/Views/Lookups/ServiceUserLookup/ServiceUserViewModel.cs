@@ -49,12 +49,8 @@ public partial class ServiceUserViewModel : ObservableObject
         this.assessmentFormService = assessmentFormService;
         this.rotlFormService = rotlFormService;
         ServiceUserSelect_ButtonClicked = new Command(async () => await SelectAsync(ServiceUser.Id));
-        ServiceUserSaveAndSelect_ButtonClicked = new Command(async () => { if (await SaveAsync()) await SelectAsync(ServiceUser.Id); });
-        ServiceUserSave_ButtonClicked = new Command(async () =>
-        {
-            if (await SaveAsync())
-                await Shell.Current.DisplayAlert("Saved", "The service user has been saved on this device.", "OK");
-        });
+        ServiceUserSaveAndSelect_ButtonClicked = new Command(async () => { await SaveAsync(); await SelectAsync(ServiceUser.Id); });
+        ServiceUserSave_ButtonClicked = new Command(async () => await SaveAsync());
         Cancel_ButtonClicked = new Command(async () => await GoBackAsync());
     }
 
@@ -97,15 +93,9 @@ public partial class ServiceUserViewModel : ObservableObject
         SUHasDisability = value;
     }
 
-    private async Task<bool> SaveAsync()
+    private async Task SaveAsync()
     {
         var su = ServiceUser;
-        if (string.IsNullOrWhiteSpace(su.IdInitial) && (string.IsNullOrWhiteSpace(su.FirstName) || string.IsNullOrWhiteSpace(su.LastName)))
-        {
-            await Shell.Current.DisplayAlert("Missing Details", "Enter the service user's first and last name.", "OK");
-            return false;
-        }
-
         su.Ethnicity = SelectedEthnicityType?.EthnicityDesc;
         su.EthnicityID = SelectedEthnicityType?.Guid;
         su.Edited = true;
@@ -113,7 +103,6 @@ public partial class ServiceUserViewModel : ObservableObject
         if (!serviceUsers.Contains(su))
             serviceUsers.Add(su);
         IsSelectVisible = true;
-        return true;
     }
 
     // Puts the saved service user into the form that opened the lookup, then goes back to it.
