@@ -113,6 +113,14 @@ public sealed class AppHost
         picker.SelectedIndex = picker.Items.IndexOf(item);
     }
 
+    /// <summary>Starts the app and downloads the lookups.</summary>
+    public static async Task<AppHost> StartWithLookupsAsync()
+    {
+        var app = await StartAsync();
+        await app.UpdateLookupsAsync();
+        return app;
+    }
+
     /// <summary>Downloads the lookups through the System page's Update button.</summary>
     public async Task UpdateLookupsAsync()
     {

@@ -46,7 +46,7 @@ public class AssessmentTests
     [Fact]
     public async Task Form_EachSectionSavesWhatWasEnteredIntoTheFormJson()
     {
-        var app = await StartWithLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         var id = await Seed(app, "assessment", Assessment((await app.Db.GetAllAsync<ServiceUser>()).Single(s => s.Id == 1)), DateTime.Now);
         await app.GoToAsync("//assessmentslanding");
         Open(app, id);
@@ -87,7 +87,7 @@ public class AssessmentTests
     [Fact]
     public async Task UntickingASwitchHidesAndClearsItsDetail_AndClearWipesASignature()
     {
-        var app = await StartWithLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         await New(app, "//assessmentslanding");
         Vm(app);
         app.Tap("Personal Information"); app.Tap("Release Details"); app.Tap("Signatures and Completion");
@@ -117,7 +117,7 @@ public class AssessmentTests
     [Fact]
     public async Task NewForm_GetsItsIdOnTheFirstSave_AndLaterSavesUpdateThatForm()
     {
-        var app = await StartWithLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         await New(app, "//assessmentslanding");
         var (vm, page) = (Vm(app), app.Page);
         app.Tap("Select Service User");   // saves the new form first, then opens the lookup with its id
@@ -131,13 +131,6 @@ public class AssessmentTests
 
     // ---- helpers (RotlTests uses them too) ----
     internal const string Send = "paper_plane_icon.png", Trash = "trash_icon.png", Pen = "pen_to_square.png";
-
-    internal static async Task<AppHost> StartWithLookupsAsync()
-    {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
-        return app;
-    }
 
     internal static ServiceUser Su(int id, string idInitial) => new() { Id = id, IdInitial = idInitial };
     internal static AssessmentFormDTO Assessment(ServiceUser su, string nino = null) =>
@@ -192,9 +185,7 @@ public class AssessmentTests
     internal static void ChooseServiceUser(AppHost app, string idInitial)
     {
         app.Until(() => app.Page.BindingContext is ServiceUserViewModel { ServiceUser: not null }, "the service-user lookup");
-        app.Shown<SearchBar>().Single().Text = idInitial[..2];
-        var list = app.Shown<ListView>().Single();
-        list.SelectedItem = list.TemplatedItems.Select(c => c.BindingContext).OfType<ServiceUser>().Single(s => s.IdInitial == idInitial);
+        ReferralTests.ChooseServiceUser(app, idInitial[..2], idInitial);
         app.Tap("Select Service User");
     }
 

@@ -14,8 +14,7 @@ public class LookupTests
     [Fact]
     public async Task ReferrerLookup_SavesANewOrganisationAndReferrerLocallyThenSelectsThemIntoTheReferral()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         var form = await NewReferralAsync(app);
         OpenReferrers(app, "New Referrer");
         app.Type("Referrer Organisation", "Wirral Housing Hub");
@@ -36,8 +35,7 @@ public class LookupTests
     [Fact]
     public async Task ReferrerLookup_ListsOnlyTheChosenOrganisationsReferrers_EditsOne_RefusesABadEmail()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         await NewReferralAsync(app);
         var vm = OpenReferrers(app, "Select Referrer");
         ChooseReferrer(app, "liverpool", "Probation Service - Liverpool North PDU", null);
@@ -60,8 +58,7 @@ public class LookupTests
     [Fact]
     public async Task ServiceUserLookup_SavesANewServiceUserWithAllItsDetailsThenSelectsItIntoTheReferral()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         var form = await NewReferralAsync(app);
         OpenServiceUsers(app, "New Service User");
         app.Type("First Name", "Ravi");
@@ -84,8 +81,7 @@ public class LookupTests
     [Fact]
     public async Task ServiceUserLookup_CancelChangesNothing_SaveAndSelectUpdatesTheChosenOne()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         var form = await NewReferralAsync(app);
         OpenServiceUsers(app, "Select Service User");
         ChooseServiceUser(app, "ab", "AB1234");
@@ -106,8 +102,7 @@ public class LookupTests
     [Fact]
     public async Task ServiceUserLookup_OpenedFromARotlAfterAReferral_AssignsToTheRotlOnly()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         await NewReferralAsync(app);
         OpenServiceUsers(app, "Select Service User");
         await app.GoToAsync("//rotlslanding");

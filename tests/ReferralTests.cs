@@ -21,15 +21,15 @@ public class ReferralTests
     {
         var app = await AppHost.StartAsync();
         var tag = Guid.NewGuid().ToString("N")[..8];
-        var old = await SeedAsync(app, new() { ServiceUser = new() { IdInitial = "OLD" + tag } }, DateTime.Now.AddHours(-1));
-        await SeedAsync(app, new() { ServiceUser = new() { IdInitial = "NEW" + tag } }, DateTime.Now);
+        var old = await AssessmentTests.Seed(app, "referral", new ReferralFormDTO { ServiceUser = new() { IdInitial = "OLD" + tag } }, DateTime.Now.AddHours(-1));
+        await AssessmentTests.Seed(app, "referral", new ReferralFormDTO { ServiceUser = new() { IdInitial = "NEW" + tag } }, DateTime.Now);
         await app.GoToAsync("//system");
         var list = await ListAsync(app, 2);
         Assert.Equal(["NEW" + tag, "OLD" + tag], list.TemplatedItems.Select(c => ((ReferralListing)c.BindingContext).IdInitial));
 
         list.SelectedItem = list.TemplatedItems[1].BindingContext;
         app.Until(() => app.Page is ReferralForm { ViewModel.CurrentForm.ServiceUser.IdInitial: var id } f && id == "OLD" + tag
-            && f.ViewModel.FormId == old.Id, "the chosen referral");
+            && f.ViewModel.FormId == old, "the chosen referral");
         await app.GoToAsync("//referralslanding");
         app.Shown<ImageButton>().Single().SendClicked();
         app.Until(() => app.Page is ReferralForm { ViewModel: { FormId: 0, CurrentForm.Id: null } }, "a new referral");
@@ -55,8 +55,7 @@ public class ReferralTests
     [Fact]
     public async Task ReferralForm_TakesTypeDateRotlSeriousCrimesAndChosenOrChangedLookupsAndSavesOneForm()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         var vm = await NewReferralAsync(app);
         OpenServiceUsers(app, "Select Service User");
         ChooseServiceUser(app, "dm9", "DM9012");
@@ -94,9 +93,8 @@ public class ReferralTests
     [Fact]
     public async Task SeriousCrimes_TickedOnOpeningKeepsTheDetails_UntickingClearsThemAndReopenedFormSavesOverItself()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
-        await SeedAsync(app, new() { ServiceUser = new() { Id = 1 }, ReferralType = "Self-referral", SeriousCrimesOnRecord = true,
+        var app = await AppHost.StartWithLookupsAsync();
+        await AssessmentTests.Seed(app, "referral", new ReferralFormDTO { ServiceUser = new() { Id = 1 }, ReferralType = "Self-referral", SeriousCrimesOnRecord = true,
             SeriousCrimeDetails = "Arson", SeriousCrimeRisk = "Fire", SeriousCrimeSafeguarding = "Alarms" }, DateTime.Now);
         var list = await ListAsync(app, 1);
         list.SelectedItem = list.TemplatedItems[0].BindingContext;
@@ -111,13 +109,6 @@ public class ReferralTests
         await ListAsync(app, 1);
         var s = await SavedAsync(app);
         Assert.Equal((false, "", "", "", "Self-referral"), (s.SeriousCrimesOnRecord, s.SeriousCrimeDetails, s.SeriousCrimeRisk, s.SeriousCrimeSafeguarding, s.ReferralType));
-    }
-
-    static async Task<Form> SeedAsync(AppHost app, ReferralFormDTO dto, DateTime edited)
-    {
-        var form = new Form { FormType = "referral", UpdatedDate = edited, FormJson = JsonSerializer.Serialize(dto) };
-        await app.Db.SaveForm(form);
-        return form;
     }
 
     internal static async Task<ReferralFormDTO> SavedAsync(AppHost app) =>

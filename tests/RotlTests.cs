@@ -67,7 +67,7 @@ public class RotlTests
     [Fact]
     public async Task Form_ServiceUserThroughTheLookup_TicksShowTheirDetails_SavingWithNewAssessmentCreatesIt()
     {
-        var app = await StartWithLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         await New(app, "//rotlslanding");
         var (vm, page) = (Vm(app), app.Page);
         var before = vm.FilteredAssessmentOptions;
@@ -101,7 +101,7 @@ public class RotlTests
     [Fact]
     public async Task AssessmentOptions_NewFirstThenByDate_OnlyTheServiceUsers_AndAServerOrLocalChoiceIsSaved()
     {
-        var app = await StartWithLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
         var local = await Seed(app, "assessment", Assessment(Su(1, "AB1234")), new(2025, 10, 1));
         await Seed(app, "assessment", Assessment(Su(2, "CK5678")), new(2025, 10, 2));
         var id = await Seed(app, "rotl", Rotl(1, "AB1234", ""), DateTime.Now);

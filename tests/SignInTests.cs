@@ -39,8 +39,7 @@ public sealed class SignInTests : IDisposable
     [Fact]
     public async Task LogOut_OnlyAfterConfirming_ThenTheNextServerUseSignsInAgain()
     {
-        var app = await AppHost.StartAsync();
-        await app.UpdateLookupsAsync();
+        var app = await AppHost.StartWithLookupsAsync();
 
         app.Answers["Log Out"] = false;
         app.Tap("Log Out");

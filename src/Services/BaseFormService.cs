@@ -51,9 +51,14 @@ namespace mivalix.RenmeNex.App.Services
             }
 
             await db.AddOrEdit(formToSave);
+            var firstSave = form.Id != formToSave.Id;
             form.Id = formToSave.Id;
-            formToSave.FormJson = JsonSerializer.Serialize(form);
-            await db.AddOrEdit(formToSave);
+            if (firstSave)
+            {
+                // The new id goes into the form's own JSON too, as ReferralFormViewModel.SaveForm does.
+                formToSave.FormJson = JsonSerializer.Serialize(form);
+                await db.AddOrEdit(formToSave);
+            }
             return true;
         }
     }

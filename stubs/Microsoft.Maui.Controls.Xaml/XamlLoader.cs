@@ -421,14 +421,11 @@ sealed class XamlLoader
 
     static ResourceDictionary ResourcesOf(object o) => o switch { ResourceDictionary r => r, VisualElement v => v.Resources, Application a => a.Resources, _ => null };
 
+    // ResourceDictionary.TryGetValue searches its merged dictionaries too.
     static bool Find(ResourceDictionary rd, string key, out object v)
     {
         v = null;
-        if (rd == null) return false;
-        if (rd.TryGetValue(key, out v)) return true;
-        foreach (var m in rd.MergedDictionaries.Reverse())
-            if (Find(m, key, out v)) return true;
-        return false;
+        return rd != null && rd.TryGetValue(key, out v);
     }
 
     // ---- ResourceDictionary Source: another XAML file of the app, embedded under its path relative to src/ ----

@@ -48,8 +48,8 @@ public partial class ServiceUserViewModel : ObservableObject
         this.referralFormService = referralFormService;
         this.assessmentFormService = assessmentFormService;
         this.rotlFormService = rotlFormService;
-        ServiceUserSelect_ButtonClicked = new Command(async () => await SelectAsync(ServiceUser.Id));
-        ServiceUserSaveAndSelect_ButtonClicked = new Command(async () => { await SaveAsync(); await SelectAsync(ServiceUser.Id); });
+        ServiceUserSelect_ButtonClicked = new Command(async () => await SelectAsync());
+        ServiceUserSaveAndSelect_ButtonClicked = new Command(async () => { await SaveAsync(); await SelectAsync(); });
         ServiceUserSave_ButtonClicked = new Command(async () => await SaveAsync());
         Cancel_ButtonClicked = new Command(async () => await GoBackAsync());
     }
@@ -106,9 +106,9 @@ public partial class ServiceUserViewModel : ObservableObject
     }
 
     // Puts the saved service user into the form that opened the lookup, then goes back to it.
-    private async Task SelectAsync(int? serviceUserId)
+    private async Task SelectAsync()
     {
-        if (serviceUserId is not int id)
+        if (ServiceUser.Id is not int id)
             return;
 
         bool assigned = ReferralId != 0 ? await referralFormService.AssignServiceUser(id, ReferralId)
