@@ -70,8 +70,8 @@ public class AssessmentTests
         app.Tap("Work Details"); AddRow(app, "Add Work Detail", "WorkType", "Retail", "Save Work Detail"); app.Tap("Work Details");
         app.Tap("Work Preferences"); AddRow(app, "Add Work Detail", "WorkType", "Construction", "Save Work Detail");
         app.Tap("Qualifications"); AddRow(app, "Add Qualification", "Qualification", "CSCS card", "Save Qualification Detail");
-        app.Tap("Signatures and Completion");
-        app.Check("Work Ready?", true);   // shown only while Release Details is open (XAML binds AreRDDetailsVisible)
+        app.Tap("Release Details"); app.Tap("Signatures and Completion");
+        app.Check("Work Ready?", true);
         Sign(app, "Service User");
         var f = await SaveAsync(app);
 
@@ -125,8 +125,9 @@ public class AssessmentTests
         app.Until(() => app.Page == page && vm.CurrentForm?.ServiceUserSection.ServiceUser?.IdInitial == "CK5678", "the form again, with the service user");
         app.Tap("Service User Details"); Write(app, "NI Number", "QQ000002C");
         var f = await SaveAsync(app);
-        Assert.Equal(("CK5678", "QQ000002C"), (f.ServiceUserSection.ServiceUser.IdInitial, f.ServiceUserSection.NINO));
-        Assert.Equal(vm.FormId, (await app.FormsAsync("assessment")).Single().Id);
+        Assert.Equal(("CK5678", "QQ000002C", 2), (f.ServiceUserSection.ServiceUser.IdInitial, f.ServiceUserSection.NINO, f.ServiceUserSection.Sex?.Id));
+        var saved = (await app.FormsAsync("assessment")).Single();
+        Assert.Equal((vm.FormId, true), (saved.Id, saved.UpdatedDate > DateTime.Now.AddMinutes(-1)));   // the time of the save, not the day
     }
 
     // ---- helpers (RotlTests uses them too) ----

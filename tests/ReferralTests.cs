@@ -81,11 +81,15 @@ public class ReferralTests
         Assert.Equal(("HMP Leeds Resettlement Team", "Priya Shah"), (Shown<Entry>(app, "Referrer Organisation").Text, Shown<Entry>(app, "Name").Text));
         app.Tap("Cancel");
         app.Until(() => app.Page is ReferralForm, "the referral");
+        OpenReferrers(app, "Change Referrer");
+        ChooseReferrer(app, "birm", "Birmingham Housing Advice Centre", null);
+        app.Tap("Save All and Select Referrer");   // no referrer: Priya Shah is HMP Leeds's
+        app.Until(() => app.Page is ReferralForm && vm.CurrentForm.ReferrerOrg?.Id == 3, "the changed organisation");
         app.Tap("Save Referral");
 
         var listed = (ReferralListing)(await ListAsync(app, 1)).TemplatedItems[0].BindingContext;
         var s = await SavedAsync(app);
-        Assert.Equal(((await app.FormsAsync("referral"))[0].Id, "AB1234", "HMP Leeds Resettlement Team", 3), (s.Id, listed.IdInitial, listed.ReferrerOrg, s.Referrer.Id));
+        Assert.Equal(((await app.FormsAsync("referral"))[0].Id, "AB1234", "Birmingham Housing Advice Centre", (int?)null), (s.Id, listed.IdInitial, listed.ReferrerOrg, s.Referrer?.Id));
         Assert.Equal(("Self-referral", new DateTime(2025, 10, 6), true, true), (s.ReferralType, s.ReferralDate, s.ROTL, s.SeriousCrimesOnRecord));
         Assert.Equal(("Robbery", "Violence", "None known"), (s.SeriousCrimeDetails, s.SeriousCrimeRisk, s.SeriousCrimeSafeguarding));
     }
@@ -156,7 +160,7 @@ public class ReferralTests
         if (org != null)
         {
             app.Shown<SearchBar>().First().Text = search;
-            Select<ReferrerOrg>(app, app.Shown<ListView>().Single(), o => o.Name == org);
+            Select<ReferrerOrg>(app, app.Shown<ListView>().First(), o => o.Name == org);
         }
         if (referrer != null) Select<Referrer>(app, app.Shown<ListView>().Single(), r => r.Name == referrer);
     }

@@ -108,6 +108,7 @@ public class RotlTests
         await app.GoToAsync("//rotlslanding");
         Open(app, id);
         var options = Vm(app).FilteredAssessmentOptions;
+        app.Pick("Accommodation Type", "Private rented");
         app.Tap("ROTL Details");
 
         var items = app.Shown<Picker>(app.Field("Assessment")).Single().Items;
@@ -127,7 +128,7 @@ public class RotlTests
         app.Tap("ROTL Details");
         app.Pick("Assessment", "Device assessment 01/10/2025");
         r = await SaveAsync(app);
-        Assert.Equal((null, local), (r.AssessmentId, r.LocalAssessmentFormId));
+        Assert.Equal((null, local, "Private rented"), (r.AssessmentId, r.LocalAssessmentFormId, r.AccommodationType));
     }
 
     static ROTLFormDTO Rotl(int su, string idInitial, string role, int? local = null, int? api = null) =>

@@ -43,6 +43,8 @@ namespace mivalix.RenmeNex.App.Services
                     var Referrer = await db.GetReferrer(referrerId.Value);
                     Form.Referrer = Referrer;
                 }
+                else
+                    Form.Referrer = null;
                 Form.ReferrerOrg = ReferrerOrg;
     
                 Form.Id = referralFormId;

@@ -369,7 +369,7 @@ public partial class AssessmentFormViewModel : ObservableObject
 
             SelectedEthnicityType = EthnicityTypes.Where(et => et.Guid == CurrentForm.ServiceUserSection?.ServiceUser?.EthnicityID).FirstOrDefault();
             SelectedGender = GenderTypes.Where(g => g.Id == CurrentForm.ServiceUserSection?.Gender?.Id).FirstOrDefault();
-            SelectedSex = Sex.Where(et => et.Guid == CurrentForm.ServiceUserSection?.Sex?.Guid).FirstOrDefault();
+            SelectedSex = Sex.Where(et => et.Id == CurrentForm.ServiceUserSection?.Sex?.Id).FirstOrDefault();
             SelectedAccommodationType = AccommodationTypes.Where(at => at.Id == CurrentForm.ServiceUserSection?.AccommodationType?.Id).FirstOrDefault();
             SelectedNOKRelationshipType = RelationshipTypes.Where(so => so.Id == CurrentForm.NextOfKinSection?.NextOfKinRelationship?.Id).FirstOrDefault();
             SelectedPrison = Prisons.Where(so => so.Id == CurrentForm.ReleaseDetailsSection?.Prison?.Id).FirstOrDefault();
@@ -533,7 +533,7 @@ public partial class AssessmentFormViewModel : ObservableObject
             FormJson = JsonSerializer.Serialize(CurrentForm),
             FormType = "assessment",
             CreationDate = DateTime.Today,
-            UpdatedDate = DateTime.Today,
+            UpdatedDate = DateTime.Now,
             CompletionStatus = "Complete",
             CompletionDate = DateTime.Today
         };
@@ -556,7 +556,7 @@ public partial class AssessmentFormViewModel : ObservableObject
                 FormJson = JsonSerializer.Serialize(CurrentForm),
                 FormType = "assessment",
                 CreationDate = DateTime.Today,
-                UpdatedDate = DateTime.Today,
+                UpdatedDate = DateTime.Now,
                 CompletionStatus = "Complete",
                 CompletionDate = DateTime.Today
             };

@@ -205,6 +205,7 @@ namespace mivalix.RenmeNex.App.Views
 
                 SelectedEthnicityType = EthnicityTypes?.FirstOrDefault(et => et.Guid == CurrentForm.ServiceUser.EthnicityID);
                 SelectedRegion = Regions?.FirstOrDefault(r => r.Id == CurrentForm.Region?.Id);
+                SelectedAccommodationType = AccommodationTypes?.FirstOrDefault(a => a.AccommodationDesc == CurrentForm.AccommodationType);
             }
             else
             {
