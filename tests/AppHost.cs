@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -6,6 +7,7 @@ using Microsoft.Maui.Controls;
 using mivalix.RenmeNex.App;
 using mivalix.RenmeNex.App.Components.Controls;
 using mivalix.RenmeNex.App.LocalEntities;
+using mivalix.RenmeNex.App.Models;
 using mivalix.RenmeNex.App.Platforms.Android;
 using mivalix.RenmeNex.App.Services;
 using Xunit;
@@ -131,6 +133,18 @@ public sealed class AppHost
     }
 
     public async Task<List<Form>> FormsAsync(string type) => await Db.GetFormsByType(type);
+
+    /// <summary>Stores a form as the app leaves it after its saves: the form JSON holds the form's id.</summary>
+    public async Task<int> SeedAsync(string type, IHasIdProperty dto, DateTime edited)
+    {
+        var form = new Form { FormType = type, FormJson = "{}", CreationDate = edited.Date, UpdatedDate = edited, CompletionStatus = "Complete" };
+        await Db.SaveForm(form);
+        dto.Id = form.Id;
+        form.FormJson = JsonSerializer.Serialize(dto, dto.GetType());
+        await Db.SaveForm(form);
+        return form.Id.Value;
+    }
+
     /// <summary>The server stand-in's settings, e.g. RenmeNex:CurrentAppVersion for the version check.</summary>
     public static Microsoft.Extensions.Configuration.IConfiguration ServerConfig => server.Configuration;
 }

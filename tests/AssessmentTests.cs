@@ -21,8 +21,8 @@ public class AssessmentTests
     {
         var app = await AppHost.StartAsync();
         var marker = Guid.NewGuid().ToString();
-        var older = await Seed(app, "assessment", Assessment(Su(1, "AB1234"), marker), DateTime.Now.AddDays(-1));
-        var newer = await Seed(app, "assessment", Assessment(Su(2, "CK5678")), DateTime.Now);
+        var older = await app.SeedAsync("assessment", Assessment(Su(1, "AB1234"), marker), DateTime.Now.AddDays(-1));
+        var newer = await app.SeedAsync("assessment", Assessment(Su(2, "CK5678")), DateTime.Now);
         await app.GoToAsync("//assessmentslanding");
         Row(app, older);
         Assert.Equal(["CK5678", "AB1234"], Rows(app));
@@ -47,7 +47,7 @@ public class AssessmentTests
     public async Task Form_EachSectionSavesWhatWasEnteredIntoTheFormJson()
     {
         var app = await AppHost.StartWithLookupsAsync();
-        var id = await Seed(app, "assessment", Assessment((await app.Db.GetAllAsync<ServiceUser>()).Single(s => s.Id == 1)), DateTime.Now);
+        var id = await app.SeedAsync("assessment", Assessment((await app.Db.GetAllAsync<ServiceUser>()).Single(s => s.Id == 1)), DateTime.Now);
         await app.GoToAsync("//assessmentslanding");
         Open(app, id);
         Vm(app);
@@ -136,17 +136,6 @@ public class AssessmentTests
     internal static ServiceUser Su(int id, string idInitial) => new() { Id = id, IdInitial = idInitial };
     internal static AssessmentFormDTO Assessment(ServiceUser su, string nino = null) =>
         new() { ServiceUserSection = { ServiceUser = su, NINO = nino } };
-
-    // Stores a form as the app leaves it after its saves: the form JSON holds the form's id.
-    internal static async Task<int> Seed(AppHost app, string type, IHasIdProperty dto, DateTime edited)
-    {
-        var form = new Form { FormType = type, FormJson = "{}", CreationDate = edited.Date, UpdatedDate = edited, CompletionStatus = "Complete" };
-        await app.Db.SaveForm(form);
-        dto.Id = form.Id;
-        form.FormJson = JsonSerializer.Serialize(dto, dto.GetType());
-        await app.Db.SaveForm(form);
-        return form.Id.Value;
-    }
 
     internal static List<StoredForm> ServerForms(string marker) { lock (AppHost.Server) return AppHost.Server.Forms.Where(f => f.FormJson.Contains(marker)).ToList(); }
 

@@ -21,8 +21,8 @@ public class ReferralTests
     {
         var app = await AppHost.StartAsync();
         var tag = Guid.NewGuid().ToString("N")[..8];
-        var old = await AssessmentTests.Seed(app, "referral", new ReferralFormDTO { ServiceUser = new() { IdInitial = "OLD" + tag } }, DateTime.Now.AddHours(-1));
-        await AssessmentTests.Seed(app, "referral", new ReferralFormDTO { ServiceUser = new() { IdInitial = "NEW" + tag } }, DateTime.Now);
+        var old = await app.SeedAsync("referral", new ReferralFormDTO { ServiceUser = new() { IdInitial = "OLD" + tag } }, DateTime.Now.AddHours(-1));
+        await app.SeedAsync("referral", new ReferralFormDTO { ServiceUser = new() { IdInitial = "NEW" + tag } }, DateTime.Now);
         await app.GoToAsync("//system");
         var list = await ListAsync(app, 2);
         Assert.Equal(["NEW" + tag, "OLD" + tag], list.TemplatedItems.Select(c => ((ReferralListing)c.BindingContext).IdInitial));
@@ -98,7 +98,7 @@ public class ReferralTests
     public async Task SeriousCrimes_TickedOnOpeningKeepsTheDetails_UntickingClearsThemAndReopenedFormSavesOverItself()
     {
         var app = await AppHost.StartWithLookupsAsync();
-        await AssessmentTests.Seed(app, "referral", new ReferralFormDTO { ServiceUser = new() { Id = 1 }, ReferralType = "Self-referral", SeriousCrimesOnRecord = true,
+        await app.SeedAsync("referral", new ReferralFormDTO { ServiceUser = new() { Id = 1 }, ReferralType = "Self-referral", SeriousCrimesOnRecord = true,
             SeriousCrimeDetails = "Arson", SeriousCrimeRisk = "Fire", SeriousCrimeSafeguarding = "Alarms" }, DateTime.Now);
         var list = await ListAsync(app, 1);
         list.SelectedItem = list.TemplatedItems[0].BindingContext;

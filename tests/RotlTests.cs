@@ -17,9 +17,9 @@ public class RotlTests
     {
         var app = await AppHost.StartAsync();
         var marker = Guid.NewGuid().ToString();
-        var assessment = await Seed(app, "assessment", Assessment(Su(3, "DM9012"), marker), DateTime.Now);
-        var older = await Seed(app, "rotl", Rotl(3, "DM9012", marker, local: assessment), DateTime.Now.AddDays(-1));
-        var newer = await Seed(app, "rotl", Rotl(4, "SK3456", ""), DateTime.Now);
+        var assessment = await app.SeedAsync("assessment", Assessment(Su(3, "DM9012"), marker), DateTime.Now);
+        var older = await app.SeedAsync("rotl", Rotl(3, "DM9012", marker, local: assessment), DateTime.Now.AddDays(-1));
+        var newer = await app.SeedAsync("rotl", Rotl(4, "SK3456", ""), DateTime.Now);
         await app.GoToAsync("//rotlslanding");
         Row(app, older);
         Assert.Equal(["SK3456", "DM9012"], Rows(app));
@@ -44,10 +44,10 @@ public class RotlTests
     {
         var app = await AppHost.StartAsync();
         var marker = Guid.NewGuid().ToString();
-        var none = await Seed(app, "rotl", Rotl(1, "AB1234", marker + "none"), DateTime.Now);
-        var assessment = await Seed(app, "assessment", Assessment(Su(1, "AB1234"), marker + "assessment"), DateTime.Now);
-        var local = await Seed(app, "rotl", Rotl(1, "AB1234", marker + "local", local: assessment), DateTime.Now);
-        var server = await Seed(app, "rotl", Rotl(1, "AB1234", marker + "server", api: 1001), DateTime.Now);
+        var none = await app.SeedAsync("rotl", Rotl(1, "AB1234", marker + "none"), DateTime.Now);
+        var assessment = await app.SeedAsync("assessment", Assessment(Su(1, "AB1234"), marker + "assessment"), DateTime.Now);
+        var local = await app.SeedAsync("rotl", Rotl(1, "AB1234", marker + "local", local: assessment), DateTime.Now);
+        var server = await app.SeedAsync("rotl", Rotl(1, "AB1234", marker + "server", api: 1001), DateTime.Now);
         await app.GoToAsync("//rotlslanding");
 
         TapIcon(app, none, Send);
@@ -102,9 +102,9 @@ public class RotlTests
     public async Task AssessmentOptions_NewFirstThenByDate_OnlyTheServiceUsers_AndAServerOrLocalChoiceIsSaved()
     {
         var app = await AppHost.StartWithLookupsAsync();
-        var local = await Seed(app, "assessment", Assessment(Su(1, "AB1234")), new(2025, 10, 1));
-        await Seed(app, "assessment", Assessment(Su(2, "CK5678")), new(2025, 10, 2));
-        var id = await Seed(app, "rotl", Rotl(1, "AB1234", ""), DateTime.Now);
+        var local = await app.SeedAsync("assessment", Assessment(Su(1, "AB1234")), new(2025, 10, 1));
+        await app.SeedAsync("assessment", Assessment(Su(2, "CK5678")), new(2025, 10, 2));
+        var id = await app.SeedAsync("rotl", Rotl(1, "AB1234", ""), DateTime.Now);
         await app.GoToAsync("//rotlslanding");
         Open(app, id);
         var options = Vm(app).FilteredAssessmentOptions;
