@@ -123,11 +123,12 @@ public class AssessmentTests
         app.Tap("Select Service User");   // saves the new form first, then opens the lookup with its id
         ChooseServiceUser(app, "CK5678");
         app.Until(() => app.Page == page && vm.CurrentForm?.ServiceUserSection.ServiceUser?.IdInitial == "CK5678", "the form again, with the service user");
+        Assert.Equal(("Incomplete", null), ((await app.FormsAsync("assessment")).Single().CompletionStatus, (await app.FormsAsync("assessment")).Single().CompletionDate));   // saved on the way to a lookup: not complete
         app.Tap("Service User Details"); Write(app, "NI Number", "QQ000002C");
         var f = await SaveAsync(app);
         Assert.Equal(("CK5678", "QQ000002C", 2), (f.ServiceUserSection.ServiceUser.IdInitial, f.ServiceUserSection.NINO, f.ServiceUserSection.Sex?.Id));
         var saved = (await app.FormsAsync("assessment")).Single();
-        Assert.Equal((vm.FormId, true), (saved.Id, saved.UpdatedDate > DateTime.Now.AddMinutes(-1)));   // the time of the save, not the day
+        Assert.Equal((vm.FormId, true, "Complete"), (saved.Id, saved.UpdatedDate > DateTime.Now.AddMinutes(-1), saved.CompletionStatus));   // the time of the save, not the day
     }
 
     // ---- helpers (RotlTests uses them too) ----

@@ -61,6 +61,8 @@ public class ReferralTests
         ChooseServiceUser(app, "dm9", "DM9012");
         app.Tap("Select Service User");
         app.Until(() => app.Page is ReferralForm && vm.IsFormBodyVisible && vm.CurrentForm.ServiceUser?.IdInitial == "DM9012", "the service user");
+        var draft = Assert.Single(await app.FormsAsync("referral"));   // saved on the way to the lookup, then given the service user there
+        Assert.Equal(("Incomplete", (DateTime?)null), (draft.CompletionStatus, draft.CompletionDate));
         app.Pick("Type", "Self-referral");
         app.Shown<DatePicker>().Single().Date = new DateTime(2025, 10, 6);
         app.Check("ROTL?", true);
@@ -89,7 +91,9 @@ public class ReferralTests
 
         var listed = (ReferralListing)(await ListAsync(app, 1)).TemplatedItems[0].BindingContext;
         var s = await SavedAsync(app);
-        Assert.Equal(((await app.FormsAsync("referral"))[0].Id, "AB1234", "Birmingham Housing Advice Centre", (int?)null), (s.Id, listed.IdInitial, listed.ReferrerOrg, s.Referrer?.Id));
+        var saved = (await app.FormsAsync("referral"))[0];
+        Assert.Equal((saved.Id, "AB1234", "Birmingham Housing Advice Centre", (int?)null), (s.Id, listed.IdInitial, listed.ReferrerOrg, s.Referrer?.Id));
+        Assert.Equal(("Complete", DateTime.Today), (saved.CompletionStatus, saved.CompletionDate));
         Assert.Equal(("Self-referral", new DateTime(2025, 10, 6), true, true), (s.ReferralType, s.ReferralDate, s.ROTL, s.SeriousCrimesOnRecord));
         Assert.Equal(("Robbery", "Violence", "None known"), (s.SeriousCrimeDetails, s.SeriousCrimeRisk, s.SeriousCrimeSafeguarding));
     }

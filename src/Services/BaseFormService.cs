@@ -25,7 +25,7 @@ namespace mivalix.RenmeNex.App.Services
         {
             return id == 0
                 ? null
-                : await db.GetForm<Form>(id);
+                : await db.GetFormWrapper(id);
         }
 
         /// <summary>
@@ -34,15 +34,16 @@ namespace mivalix.RenmeNex.App.Services
         public async Task<bool> SaveFormWrapper<TForm>(TForm form, string FormType)
             where TForm : IHasIdProperty
         {
+            var stored = await GetForm(form.Id ?? 0);
             var formToSave = new Form
             {
                 Id = form.Id,
                 FormJson = JsonSerializer.Serialize(form),
                 FormType = FormType,
-                CreationDate = DateTime.Today,
+                CreationDate = stored?.CreationDate ?? DateTime.Today,
                 UpdatedDate = DateTime.Now,
-                CompletionStatus = "Complete", // signify it's import from existing complete form
-                CompletionDate = DateTime.Today
+                CompletionStatus = stored?.CompletionStatus ?? "Complete", // signify it's import from existing complete form
+                CompletionDate = stored == null ? DateTime.Today : stored.CompletionDate
             };
 
             if (form.Id != 0)

@@ -246,7 +246,7 @@ public partial class ReferralFormViewModel : ObservableObject
 
 	async void ExecuteSubmitReferral_ClickedCommand(object obj)
 	{
-		await SaveForm();
+		await SaveForm(true);
 
         await Shell.Current.GoToAsync("//referralslanding");
 
@@ -299,7 +299,7 @@ public partial class ReferralFormViewModel : ObservableObject
 
     }
 
-	internal async Task<int> SaveForm()
+	internal async Task<int> SaveForm(bool complete = false)
 	{
 		// Update the currentform with the selections.
 
@@ -319,13 +319,14 @@ public partial class ReferralFormViewModel : ObservableObject
 			FormType = "referral",
 			CreationDate = DateTime.Today,
 			UpdatedDate = DateTime.Now,
-			CompletionStatus = "Complete",
-			CompletionDate = DateTime.Today
+			CompletionStatus = complete ? "Complete" : "Incomplete",
+			CompletionDate = complete ? DateTime.Today : null
 		};
 
 		if (FormId != 0)
 		{
 			formToSave.Id = FormId;
+			formToSave.CreationDate = (await LocalDatabase.GetFormWrapper(FormId)).CreationDate;
 		}
 
 		var result = await LocalDatabase.SaveForm(formToSave);

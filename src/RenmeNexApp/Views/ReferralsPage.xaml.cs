@@ -105,6 +105,7 @@ public partial class ReferralsViewModel : ObservableObject, INotifyPropertyChang
         }
         catch (Exception)
         {
+            await Shell.Current.DisplayAlert("Error", "Some referrals could not be loaded.", "OK");
         }
 
         OnPropertyChanged("OnAppearing");

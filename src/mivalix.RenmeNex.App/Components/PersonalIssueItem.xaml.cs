@@ -6,31 +6,31 @@ using System.Windows.Input;
 public partial class PersonalIssueItem
 {
     public static readonly BindableProperty Header1Property =
-        BindableProperty.Create(nameof(Header1), typeof(string), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(Header1), typeof(string), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty Header2Property =
-        BindableProperty.Create(nameof(Header2), typeof(string), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(Header2), typeof(string), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty Header3Property =
-        BindableProperty.Create(nameof(Header3), typeof(string), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(Header3), typeof(string), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty Value1Property =
-        BindableProperty.Create(nameof(Value1), typeof(string), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(Value1), typeof(string), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty Value2Property =
-        BindableProperty.Create(nameof(Value2), typeof(string), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(Value2), typeof(string), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty Value3Property =
-        BindableProperty.Create(nameof(Value3), typeof(string), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(Value3), typeof(string), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty DeleteCommandProperty =
-        BindableProperty.Create(nameof(DeleteCommand), typeof(ICommand), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(DeleteCommand), typeof(ICommand), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty EditCommandProperty =
-        BindableProperty.Create(nameof(EditCommand), typeof(ICommand), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(EditCommand), typeof(ICommand), typeof(PersonalIssueItem));
 
     public static readonly BindableProperty CommandParameterProperty =
-        BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(WorkDetailItem));
+        BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(PersonalIssueItem));
 
     public PersonalIssueItem()
     {

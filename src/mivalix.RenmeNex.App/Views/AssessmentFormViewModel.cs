@@ -425,7 +425,7 @@ public partial class AssessmentFormViewModel : ObservableObject
         try
         {
             #region // Save the assessment
-            var formId = await SaveForm();
+            var formId = await SaveForm(true);
             #endregion
 
             #region // Redurect to landing
@@ -488,7 +488,7 @@ public partial class AssessmentFormViewModel : ObservableObject
 
     #region SAVE
 
-    internal async Task<int> SaveForm()
+    internal async Task<int> SaveForm(bool complete = false)
     {
         if (SelectedServiceUser != null)
         {
@@ -534,13 +534,16 @@ public partial class AssessmentFormViewModel : ObservableObject
             FormType = "assessment",
             CreationDate = DateTime.Today,
             UpdatedDate = DateTime.Now,
-            CompletionStatus = "Complete",
-            CompletionDate = DateTime.Today
+            CompletionStatus = complete ? "Complete" : "Incomplete",
+            CompletionDate = complete ? DateTime.Today : null
         };
 
         #region Add ID if coming from an EDIT
         if (FormId != 0)
+        {
             form.Id = FormId;
+            form.CreationDate = (await LocalDatabase.GetFormWrapper(FormId)).CreationDate;
+        }
         #endregion
 
         #region SAVE THE FORM
@@ -553,13 +556,15 @@ public partial class AssessmentFormViewModel : ObservableObject
             //redo form with updated id
             form = new Form
             {
+                Id = form.Id,
                 FormJson = JsonSerializer.Serialize(CurrentForm),
                 FormType = "assessment",
                 CreationDate = DateTime.Today,
                 UpdatedDate = DateTime.Now,
-                CompletionStatus = "Complete",
-                CompletionDate = DateTime.Today
+                CompletionStatus = complete ? "Complete" : "Incomplete",
+                CompletionDate = complete ? DateTime.Today : null
             };
+            await LocalDatabase.SaveForm(form);
         }
         #endregion
 

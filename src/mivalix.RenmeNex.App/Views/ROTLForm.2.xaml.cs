@@ -280,7 +280,11 @@ namespace mivalix.RenmeNex.App.Views
         // private methods
         private async void ExecuteSubmitROTL_ClickedCommand(object obj)
         {
-            await SaveForm();
+            if (await SaveForm() == 0)
+            {
+                await Shell.Current.DisplayAlert("Error", "Failed to save ROTL. Please try again.", "OK");
+                return;
+            }
             await Shell.Current.GoToAsync("//rotlslanding");
         }
 
@@ -324,7 +328,7 @@ namespace mivalix.RenmeNex.App.Views
         }
 
 
-        internal void ServiceUserSelected(object sender, SelectedItemChangedEventArgs e)
+        internal async void ServiceUserSelected(object sender, SelectedItemChangedEventArgs e)
         {
             IsServiceUserInputsVisible = true;
             IsServiceUserDetailsAreaVisible = true;
@@ -333,6 +337,8 @@ namespace mivalix.RenmeNex.App.Views
             IsSelectServiceUserVisible = false;
             IsChangeServiceUserVisible = true;
             SelectedServiceUser = e.SelectedItem as ServiceUser;
+            SelectedEthnicityType = EthnicityTypes?.FirstOrDefault(et => et.Guid == SelectedServiceUser?.EthnicityID);
+            await LoadFilteredAssessments();
         }
 
         internal void ReferrerHeaderClicked(EventArgs e)
@@ -399,7 +405,7 @@ namespace mivalix.RenmeNex.App.Views
         private async Task LoadFilteredAssessments()
         {
             var allAssessments = await LocalDatabase.GetAllAsync<Assessments>();
-            var suId = CurrentForm?.ServiceUser?.Id;
+            var suId = (SelectedServiceUser ?? CurrentForm?.ServiceUser)?.Id;
 
             var apiAssessments = allAssessments
               .Where(s => suId.HasValue && s.SUId == suId.Value)

@@ -9,10 +9,16 @@ public partial class OffenceItem : ContentView
         InitializeComponent();
     }
 
+    public static readonly BindableProperty FormTypeProperty = BindableProperty.Create(
+        "FormType",
+        typeof(string),
+        typeof(OffenceItem),
+        propertyChanged: null);
+
     public string FormType
     {
-        get => (string)GetValue(ListingPageItem.FormTypeProperty);
-        set => SetValue(ListingPageItem.FormTypeProperty, value);
+        get => (string)GetValue(FormTypeProperty);
+        set => SetValue(FormTypeProperty, value);
     }
 
     public static readonly BindableProperty Header1Property = BindableProperty.Create(
