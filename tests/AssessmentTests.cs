@@ -123,7 +123,8 @@ public class AssessmentTests
         app.Tap("Select Service User");   // saves the new form first, then opens the lookup with its id
         ChooseServiceUser(app, "CK5678");
         app.Until(() => app.Page == page && vm.CurrentForm?.ServiceUserSection.ServiceUser?.IdInitial == "CK5678", "the form again, with the service user");
-        Assert.Equal(("Incomplete", null), ((await app.FormsAsync("assessment")).Single().CompletionStatus, (await app.FormsAsync("assessment")).Single().CompletionDate));   // saved on the way to a lookup: not complete
+        var draft = (await app.FormsAsync("assessment")).Single();   // saved on the way to the lookup: not complete
+        Assert.Equal(("Incomplete", (DateTime?)null), (draft.CompletionStatus, draft.CompletionDate));
         app.Tap("Service User Details"); Write(app, "NI Number", "QQ000002C");
         var f = await SaveAsync(app);
         Assert.Equal(("CK5678", "QQ000002C", 2), (f.ServiceUserSection.ServiceUser.IdInitial, f.ServiceUserSection.NINO, f.ServiceUserSection.Sex?.Id));

@@ -105,7 +105,7 @@ public partial class ReferralsViewModel : ObservableObject, INotifyPropertyChang
         }
         catch (Exception)
         {
-            await Shell.Current.DisplayAlert("Error", "Some referrals could not be loaded.", "OK");
+            await Shell.Current.DisplayAlert("Error", "The referral list could not be loaded.", "OK");
         }
 
         OnPropertyChanged("OnAppearing");
