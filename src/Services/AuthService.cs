@@ -23,7 +23,7 @@ namespace mivalix.RenmeNex.App.Services
         }
 
         /// <summary>
-        /// Aquire a token, may prompt user
+        /// Acquire a token, may prompt user
         /// return "CANCELLED" if user cancels login
         /// </summary>
         /// <returns></returns>
@@ -67,7 +67,7 @@ namespace mivalix.RenmeNex.App.Services
 
 
         /// <summary>
-        /// Remove session authentication. Next call to AquireTokenAsync will prompt user.
+        /// Remove session authentication. Next call to AcquireTokenAsync will prompt user.
         /// </summary>
         /// <returns></returns>
         public async Task LogoutAsync()

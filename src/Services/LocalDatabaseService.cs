@@ -103,10 +103,10 @@ namespace mivalix.RenmeNex.App.Services
             return await localDb.Table<T>().Where(x => x.Id == Id).FirstOrDefaultAsync();
         }
 
-        internal async Task<int> AddOrEdit<T>(T stubData) where T : ILocalEntity
+        internal async Task<int> AddOrEdit<T>(T entity) where T : ILocalEntity
         {
-            int result = await localDb.InsertOrReplaceAsync(stubData);
-            return result == 1 ? stubData.Id.Value : 0;
+            int result = await localDb.InsertOrReplaceAsync(entity);
+            return result == 1 ? entity.Id.Value : 0;
         }
 
         internal async Task<ServiceUser> GetServiceUser(string idInitial)

@@ -44,19 +44,19 @@ public partial class AssessmentForm : ContentPage
         ViewModel.AreNextOfKinDetailsVisible = !ViewModel.AreNextOfKinDetailsVisible;
     }
     
-    private void PI_Clicked(object sender, EventArgs e)
+    private void PersonalInformation_Clicked(object sender, EventArgs e)
     {
-        ViewModel.ArePIDetailsVisible = !ViewModel.ArePIDetailsVisible;
+        ViewModel.ArePersonalInfoDetailsVisible = !ViewModel.ArePersonalInfoDetailsVisible;
     }
     
-    private void PISS_Clicked(object sender, EventArgs e)
+    private void PersonalIssues_Clicked(object sender, EventArgs e)
     {
-        ViewModel.ArePISSDetailsVisible = !ViewModel.ArePISSDetailsVisible;
+        ViewModel.ArePersonalIssuesVisible = !ViewModel.ArePersonalIssuesVisible;
     }
 
-    private void RD_Clicked(object sender, EventArgs e)
+    private void ReleaseDetails_Clicked(object sender, EventArgs e)
     {
-        ViewModel.AreRDDetailsVisible = !ViewModel.AreRDDetailsVisible;
+        ViewModel.AreReleaseDetailsVisible = !ViewModel.AreReleaseDetailsVisible;
     }
 
     private void OnSupervision_OnChange(object sender, CheckedChangedEventArgs e)
@@ -74,32 +74,32 @@ public partial class AssessmentForm : ContentPage
         ViewModel.AnyInjunctions_OnChange(e.Value);
     }
 
-    private void OD_Clicked(object sender, EventArgs e)
+    private void OffenceDetails_Clicked(object sender, EventArgs e)
     {
-        ViewModel.AreODDetailsVisible = !ViewModel.AreODDetailsVisible;
+        ViewModel.AreOffenceDetailsVisible = !ViewModel.AreOffenceDetailsVisible;
     }
 
-    private void WE_Clicked(object sender, EventArgs e)
+    private void WorkExperience_Clicked(object sender, EventArgs e)
     {
         ViewModel.AreWorkExpDetailsVisible = !ViewModel.AreWorkExpDetailsVisible;
     }
     
-    private void SS_Clicked(object sender, EventArgs e)
+    private void Signatures_Clicked(object sender, EventArgs e)
     {
         ViewModel.AreSigsVisible = !ViewModel.AreSigsVisible;
     }
 
-    private void WD_Clicked(object sender, EventArgs e)
+    private void WorkDetails_Clicked(object sender, EventArgs e)
     {
         ViewModel.AreWorkDetailsVisible = !ViewModel.AreWorkDetailsVisible;
     }
 
-    private void WP_Clicked(object sender, EventArgs e)
+    private void WorkPreferences_Clicked(object sender, EventArgs e)
     {
         ViewModel.AreWorkPreferencesVisible = !ViewModel.AreWorkPreferencesVisible;
     }
     
-    private void Q_Clicked(object sender, EventArgs e)
+    private void Qualifications_Clicked(object sender, EventArgs e)
     {
         ViewModel.AreQualDetailsVisible = !ViewModel.AreQualDetailsVisible;
     }

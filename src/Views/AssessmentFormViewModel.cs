@@ -39,9 +39,9 @@ public partial class AssessmentFormViewModel : ObservableObject
     [ObservableProperty]
     public bool areSigsVisible;
     [ObservableProperty]
-    public bool arePIDetailsVisible;
+    public bool arePersonalInfoDetailsVisible;
     [ObservableProperty]
-    public bool arePISSDetailsVisible;
+    public bool arePersonalIssuesVisible;
     [ObservableProperty]
     public bool isServiceUserAreaVisible = true;
     [ObservableProperty]
@@ -263,12 +263,12 @@ public partial class AssessmentFormViewModel : ObservableObject
     [ObservableProperty]
     public List<Qualifications> qualificationsList = new();
     [ObservableProperty]
-    public bool areRDDetailsVisible;
+    public bool areReleaseDetailsVisible;
 
     [ObservableProperty]
     public List<OffenceType> offenceTypeList = new();
     [ObservableProperty]
-    public bool areODDetailsVisible;
+    public bool areOffenceDetailsVisible;
 
     [ObservableProperty]
     public List<Nationality> nationalityList = new();
@@ -428,7 +428,7 @@ public partial class AssessmentFormViewModel : ObservableObject
             var formId = await SaveForm(true);
             #endregion
 
-            #region // Redurect to landing
+            #region // Redirect to landing
             await Shell.Current.GoToAsync($"//assessmentslanding");
             #endregion
         }
@@ -446,7 +446,7 @@ public partial class AssessmentFormViewModel : ObservableObject
         var formId = await SaveForm();
         #endregion
 
-        #region // Redurect to landing
+        #region // Redirect to landing
         await Shell.Current.GoToAsync($"//assessmentslanding");
         #endregion
     }
@@ -547,7 +547,7 @@ public partial class AssessmentFormViewModel : ObservableObject
         #endregion
 
         #region SAVE THE FORM
-        var r = await LocalDatabase.SaveForm(form);
+        var result = await LocalDatabase.SaveForm(form);
         CurrentForm.Id = form.Id;
         if (form.Id != FormId)
         {
@@ -568,7 +568,7 @@ public partial class AssessmentFormViewModel : ObservableObject
         }
         #endregion
 
-        return r;
+        return result;
     }
     #endregion
 

@@ -84,15 +84,15 @@ public partial class ReferralsViewModel : ObservableObject, INotifyPropertyChang
             var localforms = await LocalDatabase.GetFormsByType("referral");
             foreach (var form in localforms)
             {
-                var formJson = JsonSerializer.Deserialize<ReferralFormDTO>(form.FormJson);
+                var referralForm = JsonSerializer.Deserialize<ReferralFormDTO>(form.FormJson);
                 formListings.Add(new ReferralListing
                 {
                     Id = form.Id.Value,
-                    IdInitial = string.IsNullOrEmpty(formJson.ServiceUser?.IdInitial)
-                        ? formJson.ServiceUser?.FirstName + " " + formJson.ServiceUser?.LastName
-                        : formJson.ServiceUser?.IdInitial,
-                    ReferrerName = formJson.Referrer?.Name,
-                    ReferrerOrg = formJson.ReferrerOrg?.Name,
+                    IdInitial = string.IsNullOrEmpty(referralForm.ServiceUser?.IdInitial)
+                        ? referralForm.ServiceUser?.FirstName + " " + referralForm.ServiceUser?.LastName
+                        : referralForm.ServiceUser?.IdInitial,
+                    ReferrerName = referralForm.Referrer?.Name,
+                    ReferrerOrg = referralForm.ReferrerOrg?.Name,
                     LastEdited = form.UpdatedDate
                 });
             }

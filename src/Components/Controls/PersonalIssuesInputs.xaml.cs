@@ -2,6 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Linq;
+using mivalix.RenmeNex.App.LocalEntities;
 using mivalix.RenmeNex.App.Models.Forms;
 using mivalix.RenmeNex.App.Components.Controls;
 using mivalix.RenmeNex.App.Components;
@@ -27,29 +28,29 @@ public partial class PersonalIssuesInputs : ContentView
 	}
 
 	public static readonly BindableProperty IssueTypesProperty =
-		BindableProperty.Create("IssueTypes", typeof(List<mivalix.RenmeNex.App.LocalEntities.Issues>), typeof(PersonalIssuesInputs), null, BindingMode.TwoWay);
+		BindableProperty.Create("IssueTypes", typeof(List<Issues>), typeof(PersonalIssuesInputs), null, BindingMode.TwoWay);
 
-	public List<mivalix.RenmeNex.App.LocalEntities.Issues> IssueTypes
+	public List<Issues> IssueTypes
 	{
-		get { return (List<mivalix.RenmeNex.App.LocalEntities.Issues>)GetValue(IssueTypesProperty); }
+		get { return (List<Issues>)GetValue(IssueTypesProperty); }
 		set { SetValue(IssueTypesProperty, value); }
 	}
 
 
 
 	private PersonalIssuesDetail itemToEdit { get; set; } = new PersonalIssuesDetail();
-	public mivalix.RenmeNex.App.LocalEntities.WorkTypes SelectedWorkType { get; set; } = new mivalix.RenmeNex.App.LocalEntities.WorkTypes();
+	public WorkTypes SelectedWorkType { get; set; } = new WorkTypes();
 
 	public PersonalIssuesInputs()
 	{
 		InitializeComponent();
-		WorkTableView.IsVisible = ShowingTable;
-		WorkEditorView.IsVisible = ShowingEdit;
-		DeleteWorkDetail_ClickedCommand = new Command(ExecuteDeleteWorkPreference_ClickedCommand);
-		EditWorkDetail_ClickedCommand = new Command(ExecuteEditWorkPreference_ClickedCommand);
+		IssueTableView.IsVisible = ShowingTable;
+		IssueEditorView.IsVisible = ShowingEdit;
+		DeletePersonalIssue_ClickedCommand = new Command(ExecuteDeletePersonalIssue_ClickedCommand);
+		EditPersonalIssue_ClickedCommand = new Command(ExecuteEditPersonalIssue_ClickedCommand);
 	}
 
-	async void ExecuteDeleteWorkPreference_ClickedCommand(object obj)
+	async void ExecuteDeletePersonalIssue_ClickedCommand(object obj)
 	{
 		var Id = (Guid)obj;
 
@@ -57,7 +58,7 @@ public partial class PersonalIssuesInputs : ContentView
 		OnPropertyChanged("AssessmentProperty");
 	}
 
-	async void ExecuteEditWorkPreference_ClickedCommand(object obj)
+	async void ExecuteEditPersonalIssue_ClickedCommand(object obj)
 	{
 		var Id = (Guid)obj;
 		isNewItem = false;
@@ -67,16 +68,16 @@ public partial class PersonalIssuesInputs : ContentView
 
 
 
-		WorkTableView.IsVisible = false;
-		WorkEditorView.IsVisible = !WorkTableView.IsVisible;
-		OnPropertyChanged("ExecuteEditWorkPreference_ClickedCommand");
+		IssueTableView.IsVisible = false;
+		IssueEditorView.IsVisible = !IssueTableView.IsVisible;
+		OnPropertyChanged("ExecuteEditPersonalIssue_ClickedCommand");
 	}
 	private void StringEditor_OnTextChanged(object sender, TextChangedEventArgs e)
 	{
 		OnPropertyChanged("StringEditor_OnTextChanged");
 	}
-	public Command DeleteWorkDetail_ClickedCommand { get; }
-	public Command EditWorkDetail_ClickedCommand { get; }
+	public Command DeletePersonalIssue_ClickedCommand { get; }
+	public Command EditPersonalIssue_ClickedCommand { get; }
 	private void Button_Clicked(object sender, EventArgs e)
 	{
 		var newItem = new PersonalIssuesDetail();
@@ -89,8 +90,8 @@ public partial class PersonalIssuesInputs : ContentView
 
 
 		ShowingTable = false;
-		WorkTableView.IsVisible = ShowingTable;
-		WorkEditorView.IsVisible = ShowingEdit;
+		IssueTableView.IsVisible = ShowingTable;
+		IssueEditorView.IsVisible = ShowingEdit;
 		OnPropertyChanged("Button_Clicked");
 	}
 
@@ -101,8 +102,8 @@ public partial class PersonalIssuesInputs : ContentView
 			Assessment.PersonalInfoSection.PersonalIssues.Remove(itemToEdit);
 		}
 		ShowingTable = true;
-		WorkTableView.IsVisible = ShowingTable;
-		WorkEditorView.IsVisible = ShowingEdit;
+		IssueTableView.IsVisible = ShowingTable;
+		IssueEditorView.IsVisible = ShowingEdit;
 		OnPropertyChanged("Cancel_Button_Clicked");
 	}
 
@@ -114,8 +115,8 @@ public partial class PersonalIssuesInputs : ContentView
 		itemToRemove.IssueType = Assessment.PersonalInfoSection.PersonalIssuesEditing.IssueType;
 		Assessment.PersonalInfoSection.PersonalIssues.Add(itemToRemove);
 		ShowingTable = true;
-		WorkTableView.IsVisible = ShowingTable;
-		WorkEditorView.IsVisible = ShowingEdit;
+		IssueTableView.IsVisible = ShowingTable;
+		IssueEditorView.IsVisible = ShowingEdit;
 		OnPropertyChanged("Save_Button_Clicked");
 	}
 }

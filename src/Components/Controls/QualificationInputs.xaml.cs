@@ -43,20 +43,20 @@ public partial class QualificationInputs : ContentView
     public QualificationInputs()
     {
         InitializeComponent();
-        WorkTableView.IsVisible = ShowingTable;
-        WorkEditorView.IsVisible = ShowingEdit;
-        DeleteWorkDetail_ClickedCommand = new Command(ExecuteDeleteWorkDetail_ClickedCommand);
-        EditWorkDetail_ClickedCommand = new Command(ExecuteEditWorkDetail_ClickedCommand);
+        QualificationTableView.IsVisible = ShowingTable;
+        QualificationEditorView.IsVisible = ShowingEdit;
+        DeleteQualification_ClickedCommand = new Command(ExecuteDeleteQualification_ClickedCommand);
+        EditQualification_ClickedCommand = new Command(ExecuteEditQualification_ClickedCommand);
     }
 
-    async void ExecuteDeleteWorkDetail_ClickedCommand(object obj)
+    async void ExecuteDeleteQualification_ClickedCommand(object obj)
     {
         Guid Id = (Guid)obj;
         Assessment.WorkExperienceDetails.Qualifications.Remove(Assessment
             .WorkExperienceDetails.Qualifications.Where(x => x.Guid.Equals(Id)).First());
         OnPropertyChanged("AssessmentProperty");
     }
-    async void ExecuteEditWorkDetail_ClickedCommand(object obj)
+    async void ExecuteEditQualification_ClickedCommand(object obj)
     {
         Guid Id = (Guid)obj;
         isNewItem = false;
@@ -67,9 +67,9 @@ public partial class QualificationInputs : ContentView
         Assessment.WorkExperienceDetails.QualificationEditing.Details = itemToEdit.Details;
         Assessment.WorkExperienceDetails.QualificationEditing.AwardDate = itemToEdit.AwardDate;
         Assessment.WorkExperienceDetails.QualificationEditing.ExpiryDate = itemToEdit.ExpiryDate;
-        WorkTableView.IsVisible = false;
-        WorkEditorView.IsVisible=!WorkTableView.IsVisible;
-        OnPropertyChanged("ExecuteEditWorkDetail_ClickedCommand");
+        QualificationTableView.IsVisible = false;
+        QualificationEditorView.IsVisible=!QualificationTableView.IsVisible;
+        OnPropertyChanged("ExecuteEditQualification_ClickedCommand");
     }
 
     private void StringEditor_OnTextChanged(object sender, TextChangedEventArgs e)
@@ -77,8 +77,8 @@ public partial class QualificationInputs : ContentView
         OnPropertyChanged("StringEditor_OnTextChanged");
     }
 
-    public Command DeleteWorkDetail_ClickedCommand { get; }
-    public Command EditWorkDetail_ClickedCommand { get; }
+    public Command DeleteQualification_ClickedCommand { get; }
+    public Command EditQualification_ClickedCommand { get; }
 
     private void Button_Clicked(object sender, EventArgs e)
     {
@@ -96,8 +96,8 @@ public partial class QualificationInputs : ContentView
         Assessment.WorkExperienceDetails.QualificationEditing.AwardDate = itemToEdit.AwardDate;
         Assessment.WorkExperienceDetails.QualificationEditing.ExpiryDate = itemToEdit.ExpiryDate;
         ShowingTable=!ShowingTable;
-        WorkTableView.IsVisible = ShowingTable;
-        WorkEditorView.IsVisible = ShowingEdit;
+        QualificationTableView.IsVisible = ShowingTable;
+        QualificationEditorView.IsVisible = ShowingEdit;
         OnPropertyChanged("Button_Clicked");
     }
 
@@ -108,8 +108,8 @@ public partial class QualificationInputs : ContentView
             Assessment.WorkExperienceDetails.Qualifications.Remove(itemToEdit);
         }
         ShowingTable = true;
-        WorkTableView.IsVisible = ShowingTable;
-        WorkEditorView.IsVisible = ShowingEdit;
+        QualificationTableView.IsVisible = ShowingTable;
+        QualificationEditorView.IsVisible = ShowingEdit;
         OnPropertyChanged("Cancel_Button_Clicked");
     }
 
@@ -125,8 +125,8 @@ public partial class QualificationInputs : ContentView
 
         Assessment.WorkExperienceDetails.Qualifications.Add(itemToBeReplaced);
         ShowingTable = true;
-        WorkTableView.IsVisible = ShowingTable;
-        WorkEditorView.IsVisible = ShowingEdit;
+        QualificationTableView.IsVisible = ShowingTable;
+        QualificationEditorView.IsVisible = ShowingEdit;
         OnPropertyChanged("Save_Button_Clicked");
     }
 }

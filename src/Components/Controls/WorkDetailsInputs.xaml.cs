@@ -111,11 +111,11 @@ public partial class WorkDetailsInputs : ContentView
     /// </summary> 
     void Save_Button_Clicked(object sender, EventArgs e)
     {
-        WorkDetail temp = Assessment.WorkExperienceDetails.WorkDetails.Where(x => x.Guid.Equals(itemToEdit.Guid)).First();
-        Assessment.WorkExperienceDetails.WorkDetails.Remove(temp);
-        temp.Details = Assessment.WorkExperienceDetails.WorkDetailEditing.Details;
-        temp.WorkType = Assessment.WorkExperienceDetails.WorkDetailEditing.WorkType;
-        Assessment.WorkExperienceDetails.WorkDetails.Add(temp);
+        WorkDetail toEdit = Assessment.WorkExperienceDetails.WorkDetails.Where(x => x.Guid.Equals(itemToEdit.Guid)).First();
+        Assessment.WorkExperienceDetails.WorkDetails.Remove(toEdit);
+        toEdit.Details = Assessment.WorkExperienceDetails.WorkDetailEditing.Details;
+        toEdit.WorkType = Assessment.WorkExperienceDetails.WorkDetailEditing.WorkType;
+        Assessment.WorkExperienceDetails.WorkDetails.Add(toEdit);
         ShowingTable = true;
         WorkTableView.IsVisible = ShowingTable;
         WorkEditorView.IsVisible = ShowingEdit;
