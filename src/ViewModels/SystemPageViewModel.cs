@@ -31,7 +31,7 @@ public partial class SystemPageViewModel : ObservableObject
 
     public void LoadStatus()
     {
-        var raw = Preferences.Default.Get<string>("LastUpdateTime", null!);
+        var raw = Preferences.Default.Get<string>(LandingPageHelper.LastUpdateKey, null!);
         if (raw != null && DateTime.TryParse(raw, out var parsed))
         {
             var local = parsed.ToLocalTime();

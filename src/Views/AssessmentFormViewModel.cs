@@ -364,8 +364,7 @@ public partial class AssessmentFormViewModel : ObservableObject
         if (FormId != 0)
         {
             var formWrapper = await LocalDatabase.GetFormWrapper(FormId);
-            var form = JsonSerializer.Deserialize<AssessmentFormDTO>(formWrapper.FormJson);
-            CurrentForm = form;
+            CurrentForm = JsonSerializer.Deserialize<AssessmentFormDTO>(formWrapper.FormJson);
 
             SelectedEthnicityType = EthnicityTypes.Where(et => et.Guid == CurrentForm.ServiceUserSection?.ServiceUser?.EthnicityID).FirstOrDefault();
             SelectedGender = GenderTypes.Where(g => g.Id == CurrentForm.ServiceUserSection?.Gender?.Id).FirstOrDefault();
@@ -425,11 +424,11 @@ public partial class AssessmentFormViewModel : ObservableObject
         try
         {
             #region // Save the assessment
-            var formId = await SaveForm(true);
+            await SaveForm(true);
             #endregion
 
             #region // Redirect to landing
-            await Shell.Current.GoToAsync($"//assessmentslanding");
+            await Shell.Current.GoToAsync("//assessmentslanding");
             #endregion
         }
         finally
@@ -443,18 +442,18 @@ public partial class AssessmentFormViewModel : ObservableObject
     private async void ExecuteAddOffence_ClickedCommand(object obj)
     {
         #region // Save the assessment
-        var formId = await SaveForm();
+        await SaveForm();
         #endregion
 
         #region // Redirect to landing
-        await Shell.Current.GoToAsync($"//assessmentslanding");
+        await Shell.Current.GoToAsync("//assessmentslanding");
         #endregion
     }
 
     private async void ExecuteSelectServiceUser_ClickedCommand(object obj)
     {
         await SaveForm();
-        await Shell.Current.GoToAsync($"serviceuserlookup",
+        await Shell.Current.GoToAsync("serviceuserlookup",
             new Dictionary<string, object>
             {
                 ["AssessmentId"] = CurrentForm.Id ?? 0,
@@ -465,7 +464,7 @@ public partial class AssessmentFormViewModel : ObservableObject
     private async void ExecuteChangeServiceUser_ClickedCommand(object obj)
     {
         await SaveForm();
-        await Shell.Current.GoToAsync($"serviceuserlookup",
+        await Shell.Current.GoToAsync("serviceuserlookup",
             new Dictionary<string, object>
             {
                 ["AssessmentId"] = CurrentForm.Id ?? 0,
@@ -476,7 +475,7 @@ public partial class AssessmentFormViewModel : ObservableObject
     private async void ExecuteNewServiceUser_ClickedCommand(object obj)
     {
         await SaveForm();
-        await Shell.Current.GoToAsync($"serviceuserlookup",
+        await Shell.Current.GoToAsync("serviceuserlookup",
             new Dictionary<string, object>
             {
                 ["AssessmentId"] = CurrentForm.Id ?? 0,

@@ -185,7 +185,7 @@ namespace mivalix.RenmeNex.App.Views
             if (FormId != 0)
             {
                 //We are loading a saved form
-                CurrentForm = System.Text.Json.JsonSerializer.Deserialize<ROTLFormDTO>((await LocalDatabase.GetFormWrapper(FormId)).FormJson);
+                CurrentForm = JsonSerializer.Deserialize<ROTLFormDTO>((await LocalDatabase.GetFormWrapper(FormId)).FormJson);
             }
             else
             {
@@ -321,9 +321,8 @@ namespace mivalix.RenmeNex.App.Views
 
         internal void ServiceUserSearchTextChanged(object sender, TextChangedEventArgs e)
         {
-            var filteredServiceUserResults = ServiceUsers
-              .Where(r => r.IdInitial.Contains(e.NewTextValue, StringComparison.OrdinalIgnoreCase));
-            FilteredServiceUsers = filteredServiceUserResults.ToList();
+            FilteredServiceUsers = ServiceUsers
+              .Where(r => r.IdInitial.Contains(e.NewTextValue, StringComparison.OrdinalIgnoreCase)).ToList();
             OnPropertyChanged(nameof(ServiceUserSearchTextChanged));
         }
 
@@ -423,8 +422,8 @@ namespace mivalix.RenmeNex.App.Views
               {
                   try
                   {
-                      var dto = System.Text.Json.JsonSerializer.Deserialize<AssessmentFormDTO>(f.FormJson);
-                      return (dto, DateTime: (DateTime?)f.CreationDate, LocalId: (int?)f.Id);
+                      var dto = JsonSerializer.Deserialize<AssessmentFormDTO>(f.FormJson);
+                      return (dto, DateTime: (DateTime?)f.CreationDate, LocalId: f.Id);
                   }
                   catch
                   {

@@ -25,7 +25,7 @@ public partial class ROTLsLandingPage : ContentPage
     }
     #endregion
     #region Handler
-    void ROTLFormTable_ItemSelected(System.Object sender, Microsoft.Maui.Controls.SelectedItemChangedEventArgs e)
+    void ROTLFormTable_ItemSelected(object sender, SelectedItemChangedEventArgs e)
     {
 		var item = e.SelectedItem as Models.ROTLListing;
         viewModel.TableItemSelected(item?.Id);

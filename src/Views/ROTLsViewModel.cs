@@ -66,7 +66,7 @@ namespace mivalix.RenmeNex.App.Views
                     rotlForm.AssessmentId = submittedAssessmentId;
                     rotlForm.LocalAssessmentFormId = null;
                     form.FormJson = JsonSerializer.Serialize(rotlForm);
-                    await LocalDatabase.AddOrEdit<Form>(form);
+                    await LocalDatabase.AddOrEdit(form);
                     
                 }
             }
@@ -143,7 +143,7 @@ namespace mivalix.RenmeNex.App.Views
             catch (Exception)
             {
             }
-            OnPropertyChanged(nameof(mivalix.RenmeNex.App.Views.ROTLsViewModel.OnAppearing));
+            OnPropertyChanged(nameof(OnAppearing));
         }
 
     }

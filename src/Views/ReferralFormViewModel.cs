@@ -174,11 +174,9 @@ public partial class ReferralFormViewModel : ObservableObject
 
 		if (FormId !=  0)
 		{
-            var c = await LocalDatabase.GetFormWrapper(FormId);
+            var formWrapper = await LocalDatabase.GetFormWrapper(FormId);
 
-            ReferralFormDTO f = JsonSerializer.Deserialize<ReferralFormDTO>(c.FormJson);
-
-            CurrentForm = f;
+            CurrentForm = JsonSerializer.Deserialize<ReferralFormDTO>(formWrapper.FormJson);
 
             SelectedReferrer = CurrentForm.Referrer;
             SelectedServiceUser = CurrentForm.ServiceUser;

@@ -26,7 +26,7 @@ public partial class ReferralsLandingPage : ContentPage
         await LandingPageHelper.CheckSyncPromptAsync();
     }
 
-    void ReferralFormTable_ItemSelected(System.Object sender, Microsoft.Maui.Controls.SelectedItemChangedEventArgs e)
+    void ReferralFormTable_ItemSelected(object sender, SelectedItemChangedEventArgs e)
     {
         var item = e.SelectedItem as ReferralListing;
         viewModel.TableItemSelected(item.Id);

@@ -59,7 +59,7 @@ public partial class ReferralsViewModel : ObservableObject, INotifyPropertyChang
 
     private async void ExecuteNewReferral_ClickedCommand(object obj)
     {
-        await Shell.Current.GoToAsync($"referralform", new Dictionary<string, object>
+        await Shell.Current.GoToAsync("referralform", new Dictionary<string, object>
         {
             ["FormId"] = 0
         });
@@ -67,7 +67,7 @@ public partial class ReferralsViewModel : ObservableObject, INotifyPropertyChang
 
     public async void TableItemSelected(int? formId)
     {
-        await Shell.Current.GoToAsync($"referralform", new Dictionary<string, object>
+        await Shell.Current.GoToAsync("referralform", new Dictionary<string, object>
         {
             ["FormId"] = formId
         });
